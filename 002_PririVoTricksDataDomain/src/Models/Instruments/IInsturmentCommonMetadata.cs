@@ -1,0 +1,10 @@
+namespace PririVo.Tricks.Data.Domain.Models.Instruments
+{
+    /// <summary>
+    /// Symbol shared by every instrument metadata kind.
+    /// </summary>
+    public interface IInsturmentCommonMetadata
+    {
+        string Symbol { get; }
+    }
+}

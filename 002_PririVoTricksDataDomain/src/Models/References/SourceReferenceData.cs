@@ -1,0 +1,10 @@
+namespace PririVo.Tricks.Data.Domain.Models.References
+{
+    /// <summary>
+    /// Adds no members to ReferenceData.
+    /// </summary>
+    public class SourceReferenceData : ReferenceData
+    {
+        
+    }
+}

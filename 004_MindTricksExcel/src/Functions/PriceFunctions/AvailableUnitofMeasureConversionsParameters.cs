@@ -1,0 +1,18 @@
+using PririVo.Tricks.Data.Domain.Models.References;
+using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
+
+namespace Mind.Tricks.Excel.Functions.PriceFunctions
+{
+    /// <summary>
+    /// The cache key keeps the list of unit of measure conversions apart from the currency list in
+    /// the shared cache.
+    /// </summary>
+    internal class AvailableUnitofMeasureConversionsParameters : AvailableConversionsParameters
+    {
+        /// <inheritdoc />
+        public override string AvailableConversionsCacheKey { get; } = "AllAvailableUnitofMeasureConversions";
+
+        /// <inheritdoc />
+        public override ReferenceDataType ReferenceDataType { get; } = ReferenceDataType.UnitOfMeasure;
+    }
+}

@@ -1,0 +1,109 @@
+using ExcelDna.Integration;
+using System;
+using Mind.Tricks.Excel.CommonValues;
+using Mind.Tricks.Excel.Functions.Validation;
+using Mind.Tricks.Excel.Models.Requests;
+using Mind.Tricks.Excel.DataStreaming;
+
+namespace Mind.Tricks.Excel.Functions.PriceFunctions
+{
+    /// <summary>
+    /// Parameters for price-history requests. EndDate must be later than StartDate and at least one
+    /// symbol is required.
+    /// </summary>
+    class PriceHistoryRequestParameters : RequestParameters
+    {
+        [NotEmptyArrayValidation("Symbols")]
+        public string[] Symbols { get; set; }
+
+        public string PriceCalculationType { get; set; }
+
+        [DateInRangeValidation("StartDate")]
+        public DateTimeOffset StartDate { get; set; }
+
+        [DateInRangeValidation("EndDate"), DateGreaterThenOtherValidation("StartDate")]
+        public DateTimeOffset EndDate { get; set; }
+
+        [EnumValidation(typeof(FillSetting), "FillSetting")]
+        public FillSetting FillSetting { get; set; }
+
+        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        public Direction Direction { get; set; }
+
+        [EnumValidation(typeof(Order), "AscendingDescending")]
+        public Order Order { get; set; }
+
+        
+        public string TargetCurrency { get; set; }
+
+        public string TargetUnitOfMeasure { get; set; }
+
+        public bool IncludePreliminary { get; set; }
+
+
+        /// <summary>
+        /// Direction, Order and RequestedFields are not in the key, so requests that differ only in
+        /// these share a cached result. Symbols are joined with no separator, so ["AB","C"] and
+        /// ["A","BC"] both give "ABC".
+        /// </summary>
+        public override string CacheKey => base.CacheKey + String.Join(String.Empty, Symbols) + StartDate.Date + EndDate.Date + PriceCalculationType + FillSetting + TargetCurrency + TargetUnitOfMeasure + IncludePreliminary;
+
+
+        public string[] RequestedFields { get; private set; }
+
+
+        private static string[] DefaultResponseFields { get; } = new[]
+        {
+            nameof(ApiGranularPrice.Date),
+            nameof(ApiGranularPrice.AssessmentDate),
+            nameof(ApiGranularPrice.Low),
+            nameof(ApiGranularPrice.Mid),
+            nameof(ApiGranularPrice.High),
+            nameof(ApiGranularPrice.Currency),
+            nameof(ApiGranularPrice.UnitOfMeasure),
+            nameof(ApiGranularPrice.Product),
+            nameof(ApiGranularPrice.Location),
+            nameof(ApiGranularPrice.Incoterm),
+            nameof(ApiGranularPrice.Commodity),
+            nameof(ApiGranularPrice.Description)
+        };
+
+        /// <summary>
+        /// Same as DefaultResponseFields with Period added after AssessmentDate; used for
+        /// calculation types that are not the default.
+        /// </summary>
+        internal static string[] DefaultResponseFieldsWithPeriod { get; } = new[]
+        {
+            nameof(ApiGranularPrice.Date),
+            nameof(ApiGranularPrice.AssessmentDate),
+            nameof(ApiGranularPrice.Period),
+            nameof(ApiGranularPrice.Low),
+            nameof(ApiGranularPrice.Mid),
+            nameof(ApiGranularPrice.High),
+            nameof(ApiGranularPrice.Currency),
+            nameof(ApiGranularPrice.UnitOfMeasure),
+            nameof(ApiGranularPrice.Product),
+            nameof(ApiGranularPrice.Location),
+            nameof(ApiGranularPrice.Incoterm),
+            nameof(ApiGranularPrice.Commodity),
+            nameof(ApiGranularPrice.Description)
+        };
+
+
+        /// <summary>
+        /// Explicit fields win; a null or empty array falls back to a default list chosen by the
+        /// calculation type.
+        /// </summary>
+        public void SetRequestedFields(string[] fields, string priceCalculationType)
+        {
+            if (fields != null && fields.Length > 0)
+            {
+                RequestedFields = fields;
+            }
+            else
+            {
+                RequestedFields = Helpers.PriceCalculationTypeHelper.IsDefault(priceCalculationType) ? DefaultResponseFields : DefaultResponseFieldsWithPeriod;
+            }
+        }
+    }
+}

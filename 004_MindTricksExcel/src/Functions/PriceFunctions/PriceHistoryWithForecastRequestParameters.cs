@@ -1,0 +1,105 @@
+using Mind.Tricks.Excel.Functions.Validation;
+using Mind.Tricks.Excel.Helpers;
+using Mind.Tricks.Excel.Models.Requests;
+using System;
+
+namespace Mind.Tricks.Excel.Functions.PriceFunctions
+{
+    internal class PriceHistoryWithForecastRequestParameters : RequestParameters
+    {
+        public string[] Symbols { get; set; }
+
+        public string PriceCalculationType { get; set; }
+
+        [DateInRangeValidation("StartDate")]
+        public DateTimeOffset StartDate { get; set; }
+
+        [DateInRangeValidation("EndDate")]
+        [DateGreaterThenOtherValidation("StartDate")]
+        public DateTimeOffset EndDate { get; set; }
+
+        [EnumValidation(typeof(FillSetting), "FillSetting")]
+        public FillSetting FillSetting { get; set; }
+
+        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        public Direction Direction { get; set; }
+
+        [EnumValidation(typeof(Order), "AscendingDescending")]
+        public Order Order { get; set; }
+
+        public string TargetCurrency { get; set; }
+
+        public string TargetUnitOfMeasure { get; set; }
+
+        public bool IncludePreliminary { get; set; }
+
+        public string ForecastType { get; set; }
+
+        public bool HidePreliminary { get; set; }
+
+        public string FieldReturned { get; set; }
+
+        /// <summary>
+        /// The cache key is plain concatenation with no separators. For example, symbols "AB","C"
+        /// and "A","BC" give the same text. Any new parameter that changes the result must be added
+        /// here or stale data is served.
+        /// </summary>
+        public override string CacheKey => base.CacheKey + string.Join(string.Empty, Symbols) + StartDate.Date.ToString()
+                                                         + EndDate.Date.ToString() + PriceCalculationType + FillSetting.ToString()
+                                                         + TargetCurrency + TargetUnitOfMeasure + IncludePreliminary.ToString()
+                                                         + ForecastType + HidePreliminary.ToString() + FieldReturned
+                                                         + string.Join(string.Empty, RequestedFields);
+
+        public string[] RequestedFields { get; private set; }
+
+        /// <summary>
+        /// Explicit fields win. Otherwise the default set depends on the calculation type, and
+        /// non-default types get an extra "Period" column. The hidePreliminary argument is not
+        /// read.
+        /// </summary>
+        public void SetRequestedFields(string[] fields, string priceCalculationType, bool? hidePreliminary = null)
+        {
+            if (fields != null && fields.Length > 0)
+            {
+                RequestedFields = fields;
+                return;
+            }
+
+            RequestedFields = PriceCalculationTypeHelper.IsDefault(priceCalculationType)
+                ? DefaultResponseFields
+                : DefaultResponseFieldsWithPeriod;   
+        }
+
+        private static string[] DefaultResponseFields { get; } = {
+            "Date",
+            "AssessmentDate",
+            "Low",
+            "Mid",
+            "High",
+            "Currency",
+            "UnitOfMeasure",
+            "Product",
+            "Location",
+            "Incoterm",
+            "Commodity",
+            "Description"
+        };
+
+        internal static string[] DefaultResponseFieldsWithPeriod { get; } =
+            {
+            "Date",
+            "AssessmentDate",
+            "Period",
+            "Low",
+            "Mid",
+            "High",
+            "Currency",
+            "UnitOfMeasure",
+            "Product",
+            "Location",
+            "Incoterm",
+            "Commodity",
+            "Description"
+        };
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+
+namespace Mind.Tricks.Excel.Security
+{
+  public static class AuthenticationState
+  {
+    /// <summary>
+    /// Same folder as the update check store; both files share it.
+    /// </summary>
+    public static readonly String TokenStoreDirectory = Path.Combine(
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
+      "Melbedor Excel Add-in");
+
+    public static readonly String TokenStoreFile = Path.Combine(
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
+      "Melbedor Excel Add-in", "token.dat");
+
+    /// <summary>
+    /// Presence of the token file alone counts as signed in; its contents are not validated.
+    /// </summary>
+    public static bool IsAuthenticated => File.Exists(TokenStoreFile);
+  }
+}
