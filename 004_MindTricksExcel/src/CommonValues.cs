@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.Extensions;
-using Mind.Tricks.Excel.Models.Data;
 using Mind.Tricks.Excel.Models.Requests;
 
 namespace Mind.Tricks.Excel

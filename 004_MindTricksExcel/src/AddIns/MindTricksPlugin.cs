@@ -2,9 +2,10 @@ using ExcelDna.Integration;
 using ExcelDna.Registration;
 using Microsoft.Office.Interop.Excel;
 using Mind.Tricks.Excel.Helpers;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.Update;
 using System;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Mind.Tricks.Excel.ViewModels;
@@ -64,6 +65,17 @@ namespace Mind.Tricks.Excel.AddIns
         private void CurrentDomain_FirstChanceException(object sender, FirstChanceExceptionEventArgs e)
         {
             Logger.Error(e.Exception);
+        }
+
+        public void AutoOpen()
+        {
+            Logger.Info("Add-In starting");
+            ConfigurationHelper.ConfigureWebRequest();
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            AppDomain.CurrentDomain.FirstChanceException += CurrentDomain_FirstChanceException;
+            ExcelRegistration.GetExcelFunctions().Select(SetHelpTopic).RegisterFunctions();
+            ((Application)ExcelDnaUtil.Application).WorkbookOpen += OnWorkbookOpen;
+            UpdateAction.StartupUpdateCheckAction();
         }
 
         public void AutoClose()

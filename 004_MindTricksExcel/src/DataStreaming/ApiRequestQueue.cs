@@ -13,7 +13,7 @@ using PririVo.Tricks.Data.Domain.Models.References;
 using Mind.Tricks.Excel.Extensions;
 using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.Models.Requests;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Newtonsoft.Json;
 
 namespace Mind.Tricks.Excel.DataStreaming
@@ -103,7 +103,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 .AddOrUpdateTargetUnitOfMeasureParameter(targetUnitOfMeasure)
                 .AddOrUpdatePriceCalculationTypeParameter(priceCalculationType)
                 .AddOrUpdateEndDateParameter(endDate)
-                .AddDiagnosticHeaders(metadata, symbol);
+                .AddDiagnosticHeaders(metadata, new[] { symbol });
 
             var response = await Enqueue<InstrumentPricesResponseModel>(request);
 
@@ -163,7 +163,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 .AddOrUpdateForecastTypeParameter(forecastType)
                 .AddOrUpdateHidePreliminaryParameter(hidePreliminary)
                 .AddOrUpdateFieldReturnedParameter(fieldReturned)
-                .AddDiagnosticHeaders(metadata, symbol);
+                .AddDiagnosticHeaders(metadata, new[] { symbol });
 
             var response = await Enqueue<InstrumentPricesResponseModel>(request);
 

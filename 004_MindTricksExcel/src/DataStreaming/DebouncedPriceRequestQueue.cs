@@ -5,7 +5,6 @@ using PririVo.Tricks.Api.Domain.Prices;
 using PririVo.Tricks.Api.Domain.ResponseModels;
 using Mind.Tricks.Excel.Extensions;
 using Mind.Tricks.Excel.Helpers;
-using Mind.Tricks.Excel.ViewModel;
 using RestSharp;
 
 namespace Mind.Tricks.Excel.DataStreaming

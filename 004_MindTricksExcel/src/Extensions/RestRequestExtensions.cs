@@ -104,17 +104,17 @@ namespace Mind.Tricks.Excel.Extensions
                 case FillSetting.ValueOnly:
                     return request
                         .AddOrUpdateParameter("carryForward", false)
-                        .AddParameter("calendarType", ApiCalendarType.ValueOnly);
+                        .AddParameter("calendarType", ApiCalendarType.AssessmentDays);
 
                 case FillSetting.CarryForward:
                     return request
                         .AddOrUpdateParameter("carryForward", true)
-                        .AddParameter("calendarType", ApiCalendarType.CarryForward);
+                        .AddParameter("calendarType", ApiCalendarType.Weekdays);
 
                 case FillSetting.Null:
                     return request
                         .AddOrUpdateParameter("carryForward", false)
-                        .AddParameter("calendarType", ApiCalendarType.CarryForward);
+                        .AddParameter("calendarType", ApiCalendarType.Weekdays);
 
                 default:
                     // Any other enum value is rejected rather than sent.

@@ -51,7 +51,7 @@ namespace Mind.Tricks.Excel.Functions
             return data[0];
         }
 
-        protected override async Task<(string[] data, object errorMessage)> GetData(TParameters parameters)
+        protected override async Task<(string[] requestedData, object error)> GetData(TParameters parameters)
         {
             // An instrument lookup failure ends the request before any map is fetched.
             var (instrument, symbolError) = await _requestQueue.AddInstrumentRequest(parameters.Symbol, FunctionName);

@@ -11,7 +11,7 @@ using Mind.Tricks.Excel.Extensions;
 using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Security;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.Update;
 
 namespace Mind.Tricks.Excel.Functions

@@ -1,7 +1,7 @@
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Security;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.Update;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using PririVo.Tricks.Api.Domain.Instruments;
 using ExcelDna.Integration;
 using ExcelDna.Registration.Utils;
-using static Mind.Tricks.Excel.Telemetry.Logging.Logger;
 
 namespace Mind.Tricks.Excel.Functions
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Security;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.Update;
 
 namespace Mind.Tricks.Excel.Functions

@@ -1,4 +1,4 @@
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using System.Net;
 
 namespace Mind.Tricks.Excel.Helpers

@@ -12,7 +12,7 @@ namespace Mind.Tricks.Excel.Helpers
             return string.IsNullOrEmpty(source) ? defaultValue : EnumHelper.GetValueFromDescription<Direction>(source);
         }
 
-        internal static Direction Toggle(Direction direction)
+        internal static Direction Toggle(this Direction direction)
         {
             switch (direction)
             {

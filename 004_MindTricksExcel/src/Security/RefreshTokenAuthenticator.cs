@@ -4,7 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Mind.Tricks.Excel.Extensions;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using RestSharp;
 using RestSharp.Authenticators;
 

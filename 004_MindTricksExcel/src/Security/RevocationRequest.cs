@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Web;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Newtonsoft.Json;
 using WebRequest = System.Net.WebRequest;
 using WebResponse = System.Net.WebResponse;

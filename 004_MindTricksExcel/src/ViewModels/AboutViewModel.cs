@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Mind.Tricks.Excel.Constants;
 using Mind.Tricks.Excel.Update;
 using Mind.Tricks.Excel.UI.ViewModels;
 using Mind.Tricks.Excel.Updater;

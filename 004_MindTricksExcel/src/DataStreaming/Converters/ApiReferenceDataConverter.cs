@@ -44,10 +44,10 @@ namespace Mind.Tricks.Excel.DataStreaming.Converters
                 // Items ends up empty.
                 switch (target.Type)
                 {
-                    case ApiReferenceDataType.Currencies:
+                    case ApiReferenceDataType.Currency:
                         items.Add(item.ToObject<CurrencyReferenceData>(serializer));
                         break;
-                    case ApiReferenceDataType.UnitsOfMeasure:
+                    case ApiReferenceDataType.UnitOfMeasure:
                         items.Add(item.ToObject<UnitOfMeasureReferenceData>(serializer));
                         break;
                 }

@@ -3,7 +3,7 @@ using ExcelDna.Integration;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.Models.Requests;
-using Mind.Tricks.Excel.Telemetry.Logging;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using System.Threading.Tasks;
 
 namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions

@@ -32,7 +32,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
             return result;
         }
 
-        protected virtual Task<(IApiPrice price, object error)> GetPriceData(TParameters parameters) => RequestQueue.AddPriceRequest(parameters.Symbol, FunctionName);
+        protected virtual Task<(IApiPrice price, object error)> GetPriceData(TParameters parameters) => RequestQueue.AddPriceRequest(parameters.Symbol, FunctionName, default);
 
         /// <summary>
         /// Both requests are queued before either is awaited so they can run together; a price

@@ -73,7 +73,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// </summary>
         /// <param name="parameters">Request parameters</param>
         /// <returns>Returns the list of prices paired with their instrument for calculation.</returns>
-        protected override async Task<(System.Collections.Generic.List<(ApiPrice, ApiInstrument)> Instruments, object Error)> GetData(PriceDataHistoryRequestParameters parameters)
+        protected override async Task<(System.Collections.Generic.List<(ApiPrice, ApiInstrument)> requestedData, object error)> GetData(PriceDataHistoryRequestParameters parameters)
         {
             // Both requests are queued before either is awaited so they can run at the same time
             // rather than one after the other.

@@ -100,7 +100,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// <param name="parameters">Request parameters</param>
         /// <returns>Returns the instruments data
         /// For Error data returned as null. Null should be returned in case we do not have symbols availiable. Function returns proper response for null. </returns>
-        protected override Task<(System.Collections.Generic.List<ApiInstrument> Instruments, object Error)> GetData(ReferenceDataRequestParameters parameters)
+        protected override Task<(System.Collections.Generic.List<ApiInstrument> requestedData, object error)> GetData(ReferenceDataRequestParameters parameters)
         {
             // All instruments are fetched with no symbol, and filtering happens only at fill time,
             // so a change to Filter needs no new request.

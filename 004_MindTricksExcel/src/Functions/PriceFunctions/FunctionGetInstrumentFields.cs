@@ -5,6 +5,7 @@ using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Functions.Validation;
 using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.DataStreaming;
+using ApiGranularPrice = Mind.Tricks.Excel.Models.ViewModels.PriceViewModelBase;
 
 namespace Mind.Tricks.Excel.Functions.PriceFunctions
 {
@@ -55,7 +56,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// Returns the fixed list below without a network call, so the same names come back for
         /// every symbol.
         /// </summary>
-        protected override Task<(string[] data, object error)> GetData(InstrumentFieldsRequestParameters parameters)
+        protected override Task<(string[] requestedData, object error)> GetData(InstrumentFieldsRequestParameters parameters)
         {
             return Task.FromResult((_requestedFields, (object)null));
         }

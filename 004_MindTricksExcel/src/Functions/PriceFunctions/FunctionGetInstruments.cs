@@ -6,7 +6,7 @@ using PririVo.Tricks.Api.Domain.Instruments;
 using System;
 using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Models.ViewModels;
-using Mind.Tricks.Excel.CommonValues;
+using static Mind.Tricks.Excel.CommonValues;
 using Mind.Tricks.Excel.Extensions;
 using Mind.Tricks.Excel.Functions.Validation;
 using Mind.Tricks.Excel.Helpers;

@@ -65,7 +65,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
         /// <inheritdoc/>
-        protected override async Task<((ApiPrice, ApiInstrument) Instruments, object Error)> GetData(TParameters parameters)
+        protected override async Task<((ApiPrice Price, ApiInstrument Instrument) requestedData, object error)> GetData(TParameters parameters)
         {
             // The price is awaited before the instrument is requested, so the two run one after
             // the other and a price error skips the instrument call.

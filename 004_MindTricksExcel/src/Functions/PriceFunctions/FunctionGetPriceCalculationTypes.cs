@@ -66,7 +66,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
         /// <inheritdoc/>
-        protected override async Task<(ApiInstrument Instruments, object Error)> GetData(PriceCalculationTypeRequestParameters parameters)
+        protected override async Task<(ApiInstrument requestedData, object error)> GetData(PriceCalculationTypeRequestParameters parameters)
         {
             var (instrument, instrumentError) = await _requestQueue.AddInstrumentRequest(parameters.Symbol, FunctionName);
             if (instrumentError != null)

@@ -7,7 +7,6 @@ using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.Models.Cache;
 using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Models.ViewModels;
-using Mind.Tricks.Excel.UI.DialogServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -96,7 +96,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                     // The first header is skipped because the calling cell itself shows
                     // RequestedFields[0] through the return value.
                     ExcelFillHelper.InsertHeaders(caller, headers.Skip(1).ToArray(),
-                        parameters.Direction, defaultWidth: 1);
+                        parameters.Direction, shift: 1);
 
                     // Use cell-specific styling with duplicate-aware parameters
                     ExcelFillHelper.InsertValuesWithCellSpecificStylingAndDuplicates(
@@ -146,7 +146,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 ExcelFillHelper.ExecuteWithLoopProtection(() =>
                 {
                     ExcelFillHelper.InsertHeaders(caller, headers.Skip(1).ToArray(),
-                    parameters.Direction, defaultWidth: 1);
+                    parameters.Direction, shift: 1);
                     ExcelFillHelper.InsertValuesWithCellSpecificStyling(caller, parameters.RequestedFields, priceRows,
                         forecastPriceRows, parameters.Direction, parameters.Order);
                 }, parameters.GetCellBoundUniqueKey(caller));
@@ -154,7 +154,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             return parameters.RequestedFields[0];
         }
 
-        protected override async Task<(IDictionary<string, PriceHistoryDataWithForecast> data, object error)> GetData(
+        protected override async Task<(IDictionary<string, PriceHistoryDataWithForecast> data, object errorMessage)> GetData(
             PriceHistoryWithForecastRequestParameters parameters)
         {
             Dictionary<string, PriceHistoryDataWithForecast> data = new Dictionary<string, PriceHistoryDataWithForecast>();

@@ -1,9 +1,10 @@
 using ExcelDna.Integration;
 using System;
-using Mind.Tricks.Excel.CommonValues;
+using static Mind.Tricks.Excel.CommonValues;
 using Mind.Tricks.Excel.Functions.Validation;
 using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.DataStreaming;
+using ApiGranularPrice = Mind.Tricks.Excel.Models.ViewModels.PriceViewModelBase;
 
 namespace Mind.Tricks.Excel.Functions.PriceFunctions
 {
