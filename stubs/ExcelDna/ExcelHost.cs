@@ -70,27 +70,49 @@ namespace ExcelDna.Integration
         public static void LoadAddIn(Assembly assembly)
         {
             AddInAssemblies.Add(assembly);
-            foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+            foreach (var type in LoadableTypes(assembly).Where(IsCreatable<IExcelAddIn>))
             {
-                if (typeof(IExcelAddIn).IsAssignableFrom(type))
+                var addIn = (IExcelAddIn)Activator.CreateInstance(type);
+                AddIns.Add(addIn);
+                addIn.AutoOpen();
+            }
+            foreach (var type in LoadableTypes(assembly).Where(IsCreatable<ExcelRibbon>))
+            {
+                var ribbon = (ExcelRibbon)Activator.CreateInstance(type);
+                var ui = XElement.Parse(ribbon.GetCustomUI("Microsoft.Excel.Workbook"));
+                Ribbons.Add((ribbon, ui));
+                var onLoad = (string)ui.Attribute("onLoad");
+                if (onLoad != null)
                 {
-                    var addIn = (IExcelAddIn)Activator.CreateInstance(type);
-                    AddIns.Add(addIn);
-                    addIn.AutoOpen();
-                }
-                else if (typeof(ExcelRibbon).IsAssignableFrom(type))
-                {
-                    var ribbon = (ExcelRibbon)Activator.CreateInstance(type);
-                    var ui = XElement.Parse(ribbon.GetCustomUI("Microsoft.Excel.Workbook"));
-                    Ribbons.Add((ribbon, ui));
-                    var onLoad = (string)ui.Attribute("onLoad");
-                    if (onLoad != null)
-                    {
-                        type.GetMethod(onLoad).Invoke(ribbon, new object[] { new RibbonUI() });
-                    }
+                    type.GetMethod(onLoad).Invoke(ribbon, new object[] { new RibbonUI() });
                 }
             }
             RunMacros();
+        }
+
+        private static bool IsCreatable<T>(Type type)
+        {
+            try
+            {
+                return typeof(T).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>The types of an assembly that this machine can load.</summary>
+        internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
         }
 
         public static void CloseAddIns() => AddIns.ForEach(a => a.AutoClose());

@@ -3,6 +3,7 @@
 // a function's task while its cell waits.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -26,13 +27,37 @@ namespace ExcelDna.Registration
     public static class ExcelRegistration
     {
         public static IEnumerable<ExcelFunctionRegistration> GetExcelFunctions() =>
-            ExcelHost.AddInAssemblies
-                .SelectMany(a => a.GetTypes())
-                .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static))
-                .Select(m => (method: m, attribute: m.GetCustomAttribute<ExcelFunctionAttribute>()))
-                .Where(f => f.attribute != null)
-                .Select(f => new ExcelFunctionRegistration(f.method, f.attribute))
-                .ToList();
+            ExcelHost.AddInAssemblies.SelectMany(ExcelHost.LoadableTypes).SelectMany(Functions).ToList();
+
+        /// <summary>
+        /// The [ExcelFunction] methods of a type, leaving out those whose signature names types
+        /// this machine cannot load.
+        /// </summary>
+        private static IEnumerable<ExcelFunctionRegistration> Functions(Type type)
+        {
+            var functions = new List<ExcelFunctionRegistration>();
+            try
+            {
+                foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.Static))
+                {
+                    try
+                    {
+                        var attribute = method.GetCustomAttribute<ExcelFunctionAttribute>();
+                        if (attribute != null)
+                        {
+                            functions.Add(new ExcelFunctionRegistration(method, attribute));
+                        }
+                    }
+                    catch (FileNotFoundException)
+                    {
+                    }
+                }
+            }
+            catch (TypeLoadException)
+            {
+            }
+            return functions;
+        }
 
         public static void RegisterFunctions(this IEnumerable<ExcelFunctionRegistration> registrations)
         {

@@ -33,7 +33,7 @@ namespace Mind.Tricks.Excel.Security
         streamWriter.Close();
       }
 
-      Logger.Trace("Sending auth request " + JsonConvert.SerializeObject(httpWebRequest, Logging.LogSerializerSettings));
+      Logger.Trace(() => "Sending auth request " + JsonConvert.SerializeObject(httpWebRequest, Logging.LogSerializerSettings));
 
       try
       {

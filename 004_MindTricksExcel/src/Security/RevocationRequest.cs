@@ -33,7 +33,7 @@ namespace Mind.Tricks.Excel.Security
                writer.Close();
             }
 
-            Logger.Trace($"Sending revocation request {JsonConvert.SerializeObject(webRequest, LogSerializerSettings)}");
+            Logger.Trace(() => $"Sending revocation request {JsonConvert.SerializeObject(webRequest, LogSerializerSettings)}");
 
             try
             {

@@ -65,7 +65,7 @@ namespace Mind.Tricks.Excel.Telemetry
       {
         // A missing key or value yields 0 through Convert, which falls through to the "not
         // detected" text.
-        return $".Net Version: " + CheckFor45DotVersion(Convert.ToInt32(ndpKey.GetValue("Release")));
+        return $".Net Version: " + CheckFor45DotVersion(Convert.ToInt32(ndpKey?.GetValue("Release")));
       }
     }
 

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web;
+using ExcelDna.Integration;
+using Mind.Tricks.Excel;
+using Mind.Tricks.Excel.AddIns;
+using Mind.Tricks.Excel.Ribbon;
+using Mind.Tricks.Excel.Security;
+
+namespace Example
+{
+    /// <summary>
+    /// Does Excel's part and no more: loads the add-in with its settings into the stand-in host,
+    /// signs in, puts the formulas it is given into cells, calculates until no cell waits, presses
+    /// ribbon buttons and prints the cells that hold values.
+    /// Arguments: [--login USER PASSWORD] [--logout] [--ribbon ID]... [CELL FORMULA]...
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            ExcelHost.LoadAddIn(typeof(MindTricksPlugin).Assembly);
+            ExcelHost.OpenWorkbook();
+
+            for (var i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--login":
+                        Console.WriteLine(SignIn(args[++i], args[++i]) ? "Signed in" : "Sign-in refused");
+                        break;
+                    case "--logout":
+                        ExcelHost.PressButton("logoutButton");
+                        break;
+                    case "--ribbon":
+                        ExcelHost.PressButton(args[++i]);
+                        break;
+                    default:
+                        ExcelHost.SetFormula(args[i], args[++i]);
+                        continue;
+                }
+                ExcelHost.Calculate(full: false);
+            }
+            ExcelHost.Calculate(full: false);
+
+            foreach (var (address, value) in ExcelHost.UsedCells())
+            {
+                Console.WriteLine($"{address}\t{ExcelHost.Display(value)}");
+            }
+            Console.WriteLine($"Ribbon: loginButton {(ExcelHost.IsVisible("loginButton") ? "shown" : "hidden")}, logoutButton {(ExcelHost.IsVisible("logoutButton") ? "shown" : "hidden")}");
+            ExcelHost.CloseAddIns();
+            return 0;
+        }
+
+        /// <summary>
+        /// Signs in as the login dialog does: the user fills in the sign-in page, which redirects to
+        /// the redirect address with a code; the code is exchanged for tokens, which are stored.
+        /// </summary>
+        public static bool SignIn(string user, string password)
+        {
+            var settings = ApplicationContext.Current.SettingsProvider;
+            var loginUri = new Uri(settings.LoginUri);
+            var query = HttpUtility.ParseQueryString(loginUri.Query);
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["username"] = user,
+                    ["password"] = password,
+                    ["client_id"] = query["client_id"],
+                    ["redirect_uri"] = query["redirect_uri"]
+                });
+                var response = client.PostAsync(loginUri.GetLeftPart(UriPartial.Path), form).Result;
+                if (response.StatusCode != HttpStatusCode.Found)
+                {
+                    return false;
+                }
+
+                var code = Regex.Match(response.Headers.Location.Query, @"(?<=code=)[^&]*").Value;
+                var tokens = new AuthRequest().Authenticate(settings.AuthenticationUri, new[]
+                {
+                    new KeyValuePair<string, string>("grant_type", "authorization_code"),
+                    new KeyValuePair<string, string>("code", code),
+                    new KeyValuePair<string, string>("scope", settings.Scopes),
+                    new KeyValuePair<string, string>("client_id", settings.ClientId),
+                    new KeyValuePair<string, string>("client_secret", settings.ClientSecret),
+                    new KeyValuePair<string, string>("redirect_uri", settings.RedirectionUri)
+                });
+                if (tokens == null || !tokens.IsSuccessful)
+                {
+                    return false;
+                }
+
+                RefreshTokenAuthenticator.UpdateTokens(tokens);
+                RibbonController.Current.Invalidate();
+                return true;
+            }
+        }
+    }
+}
