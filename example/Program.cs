@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
 using ExcelDna.Integration;
@@ -65,22 +65,22 @@ namespace Example
             var settings = ApplicationContext.Current.SettingsProvider;
             var loginUri = new Uri(settings.LoginUri);
             var query = HttpUtility.ParseQueryString(loginUri.Query);
-            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            var login = (HttpWebRequest)WebRequest.Create(loginUri.GetLeftPart(UriPartial.Path));
+            login.Method = "POST";
+            login.AllowAutoRedirect = false;
+            login.ContentType = "application/x-www-form-urlencoded";
+            using (var writer = new StreamWriter(login.GetRequestStream()))
             {
-                var form = new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["username"] = user,
-                    ["password"] = password,
-                    ["client_id"] = query["client_id"],
-                    ["redirect_uri"] = query["redirect_uri"]
-                });
-                var response = client.PostAsync(loginUri.GetLeftPart(UriPartial.Path), form).Result;
+                writer.Write($"username={HttpUtility.UrlEncode(user)}&password={HttpUtility.UrlEncode(password)}&client_id={HttpUtility.UrlEncode(query["client_id"])}&redirect_uri={HttpUtility.UrlEncode(query["redirect_uri"])}");
+            }
+            using (var response = (HttpWebResponse)login.GetResponse())
+            {
                 if (response.StatusCode != HttpStatusCode.Found)
                 {
                     return false;
                 }
 
-                var code = Regex.Match(response.Headers.Location.Query, @"(?<=code=)[^&]*").Value;
+                var code = Regex.Match(new Uri(response.Headers["Location"]).Query, @"(?<=code=)[^&]*").Value;
                 var tokens = new AuthRequest().Authenticate(settings.AuthenticationUri, new[]
                 {
                     new KeyValuePair<string, string>("grant_type", "authorization_code"),

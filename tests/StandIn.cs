@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Web;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.AddIns;
 using Mind.Tricks.Excel.Security;
@@ -24,6 +27,13 @@ namespace Tests
             {
                 return;
             }
+
+            // Mono's System.Web, once used, puts in a configuration system of its own that in a test's
+            // app domain no longer finds the test's config file; the first one is put back.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var testConfigSystem = configSystem.GetValue(null);
+            HttpUtility.UrlEncode("=");
+            configSystem.SetValue(null, testConfigSystem);
 
             if (Directory.Exists(AuthenticationState.TokenStoreDirectory))
             {

@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
-using System.Web;
 
 namespace TricksServer
 {
@@ -70,9 +69,9 @@ namespace TricksServer
             }
 
             return Reply.Html("<html><body><form method=\"post\" action=\"login\">"
-                + (error == null ? string.Empty : $"<p>{HttpUtility.HtmlEncode(error)}</p>")
-                + $"<input type=\"hidden\" name=\"client_id\" value=\"{HttpUtility.HtmlAttributeEncode(values["client_id"])}\" />"
-                + $"<input type=\"hidden\" name=\"redirect_uri\" value=\"{HttpUtility.HtmlAttributeEncode(values["redirect_uri"])}\" />"
+                + (error == null ? string.Empty : $"<p>{WebUtility.HtmlEncode(error)}</p>")
+                + $"<input type=\"hidden\" name=\"client_id\" value=\"{WebUtility.HtmlEncode(values["client_id"])}\" />"
+                + $"<input type=\"hidden\" name=\"redirect_uri\" value=\"{WebUtility.HtmlEncode(values["redirect_uri"])}\" />"
                 + "<input name=\"username\" /><input name=\"password\" type=\"password\" /><button type=\"submit\">Sign in</button>"
                 + "</form></body></html>");
         }

@@ -145,8 +145,9 @@ namespace Mind.Tricks.Excel.Security
 
                 var continuedRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(nextLocation);
                 continuedRequest.Headers.Add("Authorization", GetAccessToken());
-                continuedRequest.GetResponseAsync();
+                continuedRequest.GetResponseAsync().ContinueWith(answer => answer.Result.Close(), System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
             }
+            response.Close();
         }
         
         private static void RevokeRefreshToken(string clientId, string clientSecret)

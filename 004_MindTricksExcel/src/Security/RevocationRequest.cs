@@ -37,7 +37,7 @@ namespace Mind.Tricks.Excel.Security
 
             try
             {
-                webRequest.GetResponse();
+                webRequest.GetResponse().Close();
                 Logger.Trace("Revocation successfully completed");
             }
             catch (WebException exception)
