@@ -1,3 +1,4 @@
+using System;
 using Mind.Tricks.Excel.Security;
 using Mind.Tricks.Excel.Update;
 using Xunit;
@@ -50,7 +51,7 @@ namespace Tests.AddIn
             Assert.Equal("14.65", Calculate("A24", "=GetPrice(\"MB-CO-0005\",\"\",\"Mid\",\"2024-01-05\",\"\",\"\")"));
             // 14.65 $/lb at 0.92 EUR per $ and 0.453592 kg per lb.
             Assert.Equal("29.7139", Calculate("A25", "=GetPrice(\"MB-CO-0005\",\"\",\"Mid\",\"2024-01-05\",\"EUR\",\"kg\")"));
-            Assert.Equal("#N/A No price available before 01/02/2024", Calculate("A26", "=GetPrice(\"MB-CO-0005\",\"\",\"Mid\",\"2023-06-30\",\"\",\"\")"));
+            Assert.Equal($"#N/A No price available before {new DateTime(2024, 1, 2):d}", Calculate("A26", "=GetPrice(\"MB-CO-0005\",\"\",\"Mid\",\"2023-06-30\",\"\",\"\")"));
         }
 
         [Fact]
