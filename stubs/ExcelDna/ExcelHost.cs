@@ -269,7 +269,7 @@ namespace ExcelDna.Integration
             {
                 var cell = GetCell(sheet, row, column);
                 cell.Formula = null;
-                cell.Value = value is ExcelEmpty || value is ExcelMissing ? null : value;
+                cell.Value = value is ExcelEmpty || value is ExcelMissing ? null : ExcelValue(value);
             }
         }
 
@@ -324,6 +324,9 @@ namespace ExcelDna.Integration
             }
         }
 
+        /// <summary>Excel keeps numbers as doubles.</summary>
+        private static object ExcelValue(object value) => value is decimal number ? (double)number : value;
+
         private static bool RunMacros()
         {
             var ran = false;
@@ -348,7 +351,7 @@ namespace ExcelDna.Integration
                 _caller = new ExcelReference(entry.Key.Row, entry.Key.Row, entry.Key.Column, entry.Key.Column, entry.Key.Sheet);
                 try
                 {
-                    entry.Value.Value = Evaluate(entry.Value.Formula);
+                    entry.Value.Value = ExcelValue(Evaluate(entry.Value.Formula));
                 }
                 finally
                 {
