@@ -2,14 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel;
 using Mind.Tricks.Excel.AddIns;
 using Mind.Tricks.Excel.Ribbon;
 using Mind.Tricks.Excel.Security;
+using Mind.Tricks.Excel.ViewModels;
 
 namespace Example
 {
@@ -34,10 +37,10 @@ namespace Example
                         Console.WriteLine(SignIn(args[++i], args[++i]) ? "Signed in" : "Sign-in refused");
                         break;
                     case "--logout":
-                        ExcelHost.PressButton("logoutButton");
+                        Press("logoutButton");
                         break;
                     case "--ribbon":
-                        ExcelHost.PressButton(args[++i]);
+                        Press(args[++i]);
                         break;
                     default:
                         ExcelHost.SetFormula(args[i], args[++i]);
@@ -54,6 +57,44 @@ namespace Example
             Console.WriteLine($"Ribbon: loginButton {(ExcelHost.IsVisible("loginButton") ? "shown" : "hidden")}, logoutButton {(ExcelHost.IsVisible("logoutButton") ? "shown" : "hidden")}");
             ExcelHost.CloseAddIns();
             return 0;
+        }
+
+        /// <summary>
+        /// Presses a ribbon button. Where its callback needs WPF, which does not run here, the work
+        /// it does besides its window is done as the callback would.
+        /// </summary>
+        private static void Press(string controlId)
+        {
+            try
+            {
+                if (ExcelHost.PressButton(controlId))
+                {
+                    return;
+                }
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.WriteLine($"{controlId}: {e.InnerException.Message}");
+                return;
+            }
+
+            Console.WriteLine($"{controlId}: needs WPF, which does not run here");
+            switch (controlId)
+            {
+                case "logoutButton":
+                    RefreshTokenAuthenticator.Logout();
+                    Console.WriteLine("Logged out");
+                    break;
+                case "aboutButton":
+                    var about = new AboutViewModel { ShowAboutInfo = true };
+                    about.CheckUpdateCommand.Execute(null);
+                    while (about.ShowLoader)
+                    {
+                        Thread.Sleep(50);
+                    }
+                    Console.WriteLine($"{about.VersionInfo}{about.ClientVersion}: {about.UpdateMessage}");
+                    break;
+            }
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -252,12 +253,23 @@ namespace ExcelDna.Integration
                 : (bool)ribbon.GetType().GetMethod(getVisible).Invoke(ribbon, new object[] { new RibbonControl { Id = controlId } });
         }
 
-        /// <summary>Presses a ribbon button: calls its onAction callback.</summary>
-        public static void PressButton(string controlId)
+        /// <summary>
+        /// Presses a ribbon button: calls its onAction callback. False when the callback needs a
+        /// library this machine cannot load, such as WPF.
+        /// </summary>
+        public static bool PressButton(string controlId)
         {
             var (ribbon, control) = FindControl(controlId);
-            ribbon.GetType().GetMethod((string)control.Attribute("onAction")).Invoke(ribbon, new object[] { new RibbonControl { Id = controlId } });
+            try
+            {
+                ribbon.GetType().GetMethod((string)control.Attribute("onAction")).Invoke(ribbon, new object[] { new RibbonControl { Id = controlId } });
+            }
+            catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException || e.InnerException is TypeLoadException || e.InnerException is BadImageFormatException)
+            {
+                return false;
+            }
             RunMacros();
+            return true;
         }
 
         public static IEnumerable<string> ControlIds() =>

@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Excel
         public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
 
         /// <summary>Calculates every formula of the workbook, whether or not it changed.</summary>
-        public void CalculateFull() => ExcelHost.MarkAllDirty();
+        public void CalculateFull() => ExcelHost.Calculate();
 
         internal void OnWorkbookOpen() => WorkbookOpen?.Invoke(new Workbook());
     }

@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using PririVo.Tricks.Api.Domain.Instruments;
+using PririVo.Tricks.Api.Domain.ResponseModels;
 using Mind.Tricks.Excel.UI.Models;
 using Mind.Tricks.Excel.UI.ViewModels;
 using RestSharp;
@@ -42,7 +43,7 @@ namespace Mind.Tricks.Excel.ViewModels
         /// </summary>
         private async void Load(IRestClient client)
         {
-            var instruments = await client.GetTaskAsync<List<ApiInstrument>>(new RestRequest("Instruments"));
+            var instruments = (await client.GetTaskAsync<InstrumentDetailsResponseModel>(new RestRequest("Instruments")))?.Instruments?.ToList();
 
             // A null result is taken to mean the user is not logged in, and no list is built.
             if (instruments != null)

@@ -1,17 +1,7 @@
-using System.Windows;
-using GalaSoft.MvvmLight.Command;
-
 namespace Mind.Tricks.Excel.UI.ViewModels
 {
-    /// <summary>The commands the about dialog's buttons call.</summary>
+    /// <summary>A view model the about dialog binds to; the dialog calls none of its members itself.</summary>
     public interface IAboutViewModel
     {
-        RelayCommand CheckUpdateCommand { get; }
-
-        RelayCommand CloseMessageCommand { get; }
-
-        RelayCommand<Window> CloseCommand { get; }
-
-        RelayCommand<Window> PerformUpgradeCommand { get; }
     }
 }

@@ -1,15 +1,7 @@
-using System.Windows;
-using GalaSoft.MvvmLight.Command;
-
 namespace Mind.Tricks.Excel.UI.ViewModels
 {
-    /// <summary>The commands the instrument search dialog's buttons call.</summary>
+    /// <summary>A view model the instrument search dialog binds to; the dialog calls none of its members itself.</summary>
     public interface IInstrumentSearchViewModel
     {
-        RelayCommand SearchCommand { get; }
-
-        RelayCommand SelectAllCommand { get; }
-
-        RelayCommand<Window> InsertCommand { get; }
     }
 }
