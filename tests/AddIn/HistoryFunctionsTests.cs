@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using ExcelDna.Integration;
+using Mind.Tricks.Excel.Helpers;
 using Xunit;
 using static Tests.StandIn;
 
@@ -14,6 +16,7 @@ namespace Tests.AddIn
             Assert.Equal("Date", Calculate("D1", "=GetPriceHistory(\"MB-CO-0005\",\"\",\"2024-02-01\",\"2024-02-06\",\"CarryForward\",\"V\",\"A\",\"\",\"\",\"Date\",\"AssessmentDate\",\"Mid\")"));
             Assert.Equal(new[] { "2024-02-01", "2024-02-02", "2024-02-05", "2024-02-06", "" }, new[] { "D2", "D3", "D4", "D5", "D6" }.Select(Show));
             Assert.Equal("2024-02-02", Show("E5"));
+            Assert.Equal((CellFormatHelper.ShortDateFormat, CellFormatHelper.GeneralFormat), (ExcelHost.GetFormat("E5"), ExcelHost.GetFormat("F5")));
             Assert.Equal("14.7", Show("F5"));
 
             Assert.Equal("Date", Calculate("D10", "=GetPriceHistory(\"MB-CO-0005\",\"\",\"2024-02-01\",\"2024-02-06\",\"Null\",\"V\",\"D\",\"\",\"\",\"Date\",\"Mid\")"));

@@ -59,6 +59,8 @@ namespace Tests.AddIn
         {
             Assert.Equal("#N/A Invalid parameter: VerticalHorizontalOrder", Calculate("A28", "=GetInstruments(\"Q\",\"\")"));
             Assert.Equal("#N/A Invalid parameter: Symbol", Calculate("A29", "=GetPriceCalculationTypes(\"\",\"V\")"));
+            Assert.Equal("#N/A Invalid parameter: Date", Calculate("A30", "=GetExchangeAverage(\"LME\",\"CA\",,\"\")"));
+            Assert.Equal("#N/A Invalid parameter: StartDate", Calculate("B30", "=GetPriceHistory(\"MB-CO-0005\",\"\",\"1950-01-02\",,\"\",\"V\",\"A\",\"\",\"\",\"Date\")"));
         }
 
         [Fact]
