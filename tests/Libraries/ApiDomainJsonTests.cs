@@ -21,6 +21,9 @@ namespace Tests.Libraries
             var currency = Assert.IsType<ApiCurrencyReferenceData>(Assert.Single(data.Items));
             Assert.Equal("USD", currency.Id);
             Assert.Equal(new[] { "EUR" }, currency.AvailableConversionIds);
+
+            var types = JsonConvert.DeserializeObject<ApiReferenceData>("{\"type\":\"PriceCalculationType\",\"items\":[{\"id\":\"MonthlyAverage\"}]}", new ApiReferenceDataJsonConverter());
+            Assert.IsType<ApiPriceCalculationTypeReferenceData>(Assert.Single(types.Items));
         }
 
         [Theory]

@@ -79,7 +79,7 @@ namespace PririVo.Tricks.Api.Domain.References
                 case ApiReferenceDataType.Incoterm: return typeof(ApiIncotermReferenceData);
                 case ApiReferenceDataType.Commodity: return typeof(ApiCommodityReferenceData);
                 case ApiReferenceDataType.CalendarType: return typeof(ApiCalendarTypeReferenceData);
-                case ApiReferenceDataType.PriceCalculationType:return typeof(ApiProductReferenceData);
+                case ApiReferenceDataType.PriceCalculationType:return typeof(ApiPriceCalculationTypeReferenceData);
                 default: return typeof(PririVo.Tricks.Data.Domain.Models.References.ReferenceData);
             }
         }
