@@ -69,7 +69,6 @@ namespace Mind.Tricks.Excel.AddIns
 
         public void AutoOpen()
         {
-            Logger.Info("Add-In starting");
             ConfigurationHelper.ConfigureWebRequest();
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             AppDomain.CurrentDomain.FirstChanceException += CurrentDomain_FirstChanceException;
