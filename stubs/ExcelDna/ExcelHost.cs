@@ -136,12 +136,6 @@ namespace ExcelDna.Integration
             }
         }
 
-        public static void SelectCell(string address)
-        {
-            var (row, column) = Parse(address);
-            Selection = ActiveCell = new ExcelReference(row, row, column, column, ActiveSheet);
-        }
-
         public static object GetValue(string address)
         {
             var (row, column) = Parse(address);
@@ -177,7 +171,7 @@ namespace ExcelDna.Integration
             switch (value)
             {
                 case null: return string.Empty;
-                case ExcelError error: return error == ExcelError.ExcelErrorNA ? "#N/A" : error == ExcelError.ExcelErrorGettingData ? "#GETTING_DATA" : "#VALUE!";
+                case ExcelError error: return error == ExcelError.ExcelErrorNA ? "#N/A" : error == ExcelError.ExcelErrorGettingData ? "#GETTING_DATA" : error == ExcelError.ExcelErrorName ? "#NAME?" : "#VALUE!";
                 case DateTime date: return date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case DateTimeOffset date: return date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case IFormattable formattable: return formattable.ToString(null, CultureInfo.InvariantCulture);
@@ -271,9 +265,6 @@ namespace ExcelDna.Integration
             RunMacros();
             return true;
         }
-
-        public static IEnumerable<string> ControlIds() =>
-            Ribbons.SelectMany(r => r.Ui.Descendants()).Select(e => (string)e.Attribute("id")).Where(id => id != null).ToList();
 
         internal static void Write(IntPtr sheet, int row, int column, object value)
         {

@@ -30,12 +30,8 @@ namespace ExcelDna.Integration
 
     public enum ExcelError
     {
-        ExcelErrorNull,
-        ExcelErrorDiv0,
         ExcelErrorValue,
-        ExcelErrorRef,
         ExcelErrorName,
-        ExcelErrorNum,
         ExcelErrorNA,
         ExcelErrorGettingData
     }

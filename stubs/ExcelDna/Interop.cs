@@ -24,7 +24,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Workbook
     {
-        public string Name { get; } = ExcelHost.WorkbookName;
     }
 
     /// <summary>A cell, numbered from 1 as the object model does.</summary>

@@ -3,12 +3,10 @@
 using System.IO;
 using Newtonsoft.Json;
 using RestSharp.Deserializers;
-using RestSharp.Serialization;
-using RestSharp;
 
 namespace RestSharp.Serializers.Newtonsoft.Json
 {
-    public class NewtonsoftJsonSerializer : IRestSerializer, ISerializer, IDeserializer
+    public class NewtonsoftJsonSerializer : ISerializer, IDeserializer
     {
         private readonly JsonSerializer _serializer;
 
@@ -19,10 +17,6 @@ namespace RestSharp.Serializers.Newtonsoft.Json
 
         public string ContentType { get; set; } = "application/json";
 
-        public string[] SupportedContentTypes { get; } = { "application/json", "text/json" };
-
-        public DataFormat DataFormat => DataFormat.Json;
-
         public string Serialize(object obj)
         {
             using (var writer = new StringWriter())
@@ -31,8 +25,6 @@ namespace RestSharp.Serializers.Newtonsoft.Json
                 return writer.ToString();
             }
         }
-
-        public string Serialize(Parameter parameter) => Serialize(parameter.Value);
 
         public T Deserialize<T>(IRestResponse response)
         {
