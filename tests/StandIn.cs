@@ -17,17 +17,12 @@ namespace Tests
     /// The stand-in server on the port the add-in's settings name, and the add-in loaded into the
     /// stand-in host with a fresh workbook, signed in as the example does.
     /// </summary>
-    public sealed class StandIn : IDisposable
+    public sealed class StandIn
     {
         public static StandInServer Server { get; private set; }
 
         public StandIn()
         {
-            if (Server != null)
-            {
-                return;
-            }
-
             // Mono's System.Web, once used, puts in a configuration system of its own that in a test's
             // app domain no longer finds the test's config file; the first one is put back.
             var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
@@ -45,10 +40,6 @@ namespace Tests
             ExcelHost.LoadAddIn(typeof(MindTricksPlugin).Assembly);
             ExcelHost.OpenWorkbook();
             Assert.True(Example.Program.SignIn("analyst", "analyst-password"));
-        }
-
-        public void Dispose()
-        {
         }
 
         /// <summary>Puts a formula into a cell, calculates and answers what the cell shows.</summary>
