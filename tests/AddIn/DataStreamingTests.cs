@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Functions;
 using Mind.Tricks.Excel.Models.Requests;
+using PririVo.Tricks.Api.Domain.Prices;
 using RestSharp;
 using Xunit;
 
@@ -35,24 +36,27 @@ namespace Tests.AddIn
         }
 
         [Fact]
-        public void PriceRequestsAreBundledBySymbolThenByDate()
+        public void PriceRequestsAreBundledBySymbolThenByDateAndLatestApart()
         {
             var queue = new ApiRequestQueue(PriceFunctionsDefinitions.Client);
-            (object Price, object Error)[] results = null;
+            (IApiPrice Price, object Error)[] results = null;
             var requests = RequestsDuring(() =>
             {
                 var tasks = new[] { "2024-01-02", "2024-01-03", "2024-01-04" }
                     .Select(d => queue.AddPriceRequest("MB-CO-0005", "test", DateTimeOffset.Parse(d)))
                     .Concat(new[] { "MB-AL-0001", "XX-404" }.Select(s => queue.AddPriceRequest(s, "test", DateTimeOffset.Parse("2024-01-05"))))
+                    .Append(queue.AddPriceRequest("MB-CO-0005", "test", default))
                     .ToArray();
-                results = tasks.Select(t => ((object)t.Result.Price, t.Result.Error)).ToArray();
-            }).Where(r => r.StartsWith("GET /api/Prices")).ToArray();
+                results = tasks.Select(t => t.Result).ToArray();
+            }).Where(r => r.StartsWith("GET /api/Prices")).OrderBy(r => r).ToArray();
 
-            Assert.Equal(2, requests.Length);
-            Assert.Contains("symbols=MB-CO-0005&dates=2024-01-02,2024-01-03,2024-01-04", requests[0]);
-            Assert.Contains("symbols=MB-AL-0001,XX-404&dates=2024-01-05", requests[1]);
+            Assert.Equal(3, requests.Length);
+            Assert.Contains("symbols=MB-AL-0001,XX-404&dates=2024-01-05", requests[0]);
+            Assert.Contains("symbols=MB-CO-0005&dates=2024-01-02,2024-01-03,2024-01-04", requests[1]);
+            Assert.Contains("symbols=MB-CO-0005&fields", requests[2]);
             Assert.All(results.Take(4), r => Assert.Null(r.Error));
             Assert.Equal("#N/A Instrument XX-404 was not found or is not available to you", results[4].Error);
+            Assert.Equal("2024-03-15", results[5].Price.AssessmentDate.ToString("yyyy-MM-dd"));
         }
 
         [Fact]

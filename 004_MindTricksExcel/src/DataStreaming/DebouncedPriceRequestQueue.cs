@@ -17,10 +17,10 @@ namespace Mind.Tricks.Excel.DataStreaming
 
         protected override IEnumerable<IEnumerable<DebouncedPriceRequestParameters>> BundleRequests(IEnumerable<DebouncedPriceRequestParameters> requestParams)
         {
-            // First group requests by target currency and units of measure since there can only be one per bundled request
+            // First group requests by target currency and units of measure, and by whether they have a date, since there can only be one per bundled request
             // In the unusual cases where target currency or unit are different, this might cause additional calls to the API
             return requestParams
-                .GroupBy(r => (r.PriceCalculationType, r.TargetCurrency, r.TargetUnitOfMeasure))
+                .GroupBy(r => (r.PriceCalculationType, r.TargetCurrency, r.TargetUnitOfMeasure, r.Date == default(DateTimeOffset)))
                 .SelectMany(BundleRequestsBySymbolOrDate);
         }
 

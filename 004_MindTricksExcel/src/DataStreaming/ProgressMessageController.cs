@@ -4,49 +4,41 @@ using ExcelDna.Integration;
 namespace Mind.Tricks.Excel.DataStreaming
 {
     /// <summary>
-    /// Counts the requests in flight and shows their progress in the status bar; the counts start
-    /// again, and the status bar is cleared, once every queued request has been dequeued.
+    /// Counts the requests queued and not yet dequeued, and those awaiting a response, and shows
+    /// them in the status bar; the status bar is cleared once every queued request has been dequeued.
     /// </summary>
     internal static class ProgressMessageController
     {
-        private static int s_inFlight;
         private static int s_queued;
-        private static int s_awaiting;
-        private static int s_received;
+        private static int s_inProgress;
 
         public static void NotifyQueued()
         {
-            Interlocked.Increment(ref s_inFlight);
             Interlocked.Increment(ref s_queued);
             ShowProgress();
         }
 
         public static void NotifyAwaiting()
         {
-            Interlocked.Increment(ref s_awaiting);
+            Interlocked.Increment(ref s_inProgress);
             ShowProgress();
         }
 
         public static void NotifyReceived()
         {
-            Interlocked.Increment(ref s_received);
+            Interlocked.Decrement(ref s_inProgress);
             ShowProgress();
         }
 
         public static void NotifyDequeued()
         {
-            if (Interlocked.Decrement(ref s_inFlight) == 0)
-            {
-                s_queued = s_awaiting = s_received = 0;
-            }
+            Interlocked.Decrement(ref s_queued);
             ShowProgress();
         }
 
         private static void ShowProgress()
         {
-            var message = s_inFlight == 0
-                ? null
-                : $"{CommonValues.ExcelAddinName}: {s_received} of {s_queued} requests received, {s_awaiting - s_received} awaiting";
+            var message = s_queued == 0 ? null : CommonValues.Messages.Info.GettingData(s_queued, s_inProgress);
             ExcelAsyncUtil.QueueAsMacro(() => XlCall.Excel(XlCall.xlcMessage, message != null, message));
         }
     }
