@@ -12,6 +12,7 @@ using Mind.Tricks.Excel;
 using Mind.Tricks.Excel.AddIns;
 using Mind.Tricks.Excel.Ribbon;
 using Mind.Tricks.Excel.Security;
+using Mind.Tricks.Excel.Update;
 using Mind.Tricks.Excel.ViewModels;
 
 namespace Example
@@ -26,7 +27,10 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            ExcelHost.LoadAddIn(typeof(MindTricksPlugin).Assembly);
+            if (!ExcelHost.LoadAddIn(typeof(MindTricksPlugin).Assembly))
+            {
+                ShowStartupUpdate();
+            }
             ExcelHost.OpenWorkbook();
 
             for (var i = 0; i < args.Length; i++)
@@ -94,6 +98,22 @@ namespace Example
                     }
                     Console.WriteLine($"{about.VersionInfo}{about.ClientVersion}: {about.UpdateMessage}");
                     break;
+            }
+        }
+
+        /// <summary>
+        /// The rest of the start, whose update window needs WPF: the startup update check, and
+        /// what the update-only About window would show when an update is available or required.
+        /// </summary>
+        private static void ShowStartupUpdate()
+        {
+            Console.WriteLine("AutoOpen: its update window needs WPF, which does not run here");
+            var about = new AboutViewModel();
+            var updateResult = UpdateAction.StartupUpdateCheckAction();
+            about.SetUpdateState(updateResult);
+            if (updateResult != null && (updateResult.UpdateAvailable || updateResult.UpdateRequired))
+            {
+                Console.WriteLine($"{about.NewVersionBeforeText} {about.NewVersion} {about.NewVersionAfterText}: {about.UpdateMessage}; update required: {about.ShowUpdateRequiredMessage}");
             }
         }
 

@@ -67,15 +67,26 @@ namespace ExcelDna.Integration
         /// <summary>How long the workbook must stay without work before a calculation ends.</summary>
         public static TimeSpan QuietPeriod { get; set; } = TimeSpan.FromMilliseconds(1500);
 
-        /// <summary>Loads an add-in as Excel does: AutoOpen of each add-in class, then its ribbons.</summary>
-        public static void LoadAddIn(Assembly assembly)
+        /// <summary>
+        /// Loads an add-in as Excel does: AutoOpen of each add-in class, then its ribbons. False when
+        /// an AutoOpen stopped at a library this machine cannot load, such as WPF.
+        /// </summary>
+        public static bool LoadAddIn(Assembly assembly)
         {
+            var started = true;
             AddInAssemblies.Add(assembly);
             foreach (var type in LoadableTypes(assembly).Where(IsCreatable<IExcelAddIn>))
             {
                 var addIn = (IExcelAddIn)Activator.CreateInstance(type);
                 AddIns.Add(addIn);
-                addIn.AutoOpen();
+                try
+                {
+                    addIn.AutoOpen();
+                }
+                catch (Exception e) when (IsMissingLibrary(e))
+                {
+                    started = false;
+                }
             }
             foreach (var type in LoadableTypes(assembly).Where(IsCreatable<ExcelRibbon>))
             {
@@ -89,7 +100,10 @@ namespace ExcelDna.Integration
                 }
             }
             RunMacros();
+            return started;
         }
+
+        private static bool IsMissingLibrary(Exception e) => e is FileNotFoundException || e is TypeLoadException || e is BadImageFormatException;
 
         private static bool IsCreatable<T>(Type type)
         {
@@ -258,7 +272,7 @@ namespace ExcelDna.Integration
             {
                 ribbon.GetType().GetMethod((string)control.Attribute("onAction")).Invoke(ribbon, new object[] { new RibbonControl { Id = controlId } });
             }
-            catch (TargetInvocationException e) when (e.InnerException is FileNotFoundException || e.InnerException is TypeLoadException || e.InnerException is BadImageFormatException)
+            catch (TargetInvocationException e) when (IsMissingLibrary(e.InnerException))
             {
                 return false;
             }

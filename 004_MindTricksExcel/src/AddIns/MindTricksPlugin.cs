@@ -2,6 +2,7 @@ using ExcelDna.Integration;
 using ExcelDna.Registration;
 using Microsoft.Office.Interop.Excel;
 using Mind.Tricks.Excel.Helpers;
+using Mind.Tricks.Excel.UI;
 using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.Update;
 using System;
@@ -74,7 +75,23 @@ namespace Mind.Tricks.Excel.AddIns
             AppDomain.CurrentDomain.FirstChanceException += CurrentDomain_FirstChanceException;
             ExcelRegistration.GetExcelFunctions().Select(SetHelpTopic).RegisterFunctions();
             ((Application)ExcelDnaUtil.Application).WorkbookOpen += OnWorkbookOpen;
-            UpdateAction.StartupUpdateCheckAction();
+            ShowStartupUpdatePopup();
+        }
+
+        /// <summary>
+        /// Shows the compact update-only About window when the startup check finds an update
+        /// available or required. Kept apart from AutoOpen, which calls it last, since it is the
+        /// only part of the start that needs WPF.
+        /// </summary>
+        private void ShowStartupUpdatePopup()
+        {
+            var viewModel = new AboutViewModel();
+            PopupHelper.ShowPopup(() => new AboutDialog(viewModel), () =>
+            {
+                var updateResult = UpdateAction.StartupUpdateCheckAction();
+                viewModel.SetUpdateState(updateResult);
+                return updateResult != null && (updateResult.UpdateAvailable || updateResult.UpdateRequired);
+            });
         }
 
         public void AutoClose()
