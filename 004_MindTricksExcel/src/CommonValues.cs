@@ -540,12 +540,8 @@ namespace Mind.Tricks.Excel
 
             public const int Net451Release = 378675;
 
-            public const int Net452Release = 393295;
+            public const int Net452Release = 379893;
 
-            /// <summary>
-            /// Lower than the 4.5.2 value above, so checks must not assume these constants rise in
-            /// declaration order.
-            /// </summary>
             public const int Net46Release = 393273;
 
             public const int Net461Release = 394254;

@@ -60,24 +60,28 @@ namespace Mind.Tricks.Excel.Updater
                 logger.Info($"Installer URI set to {_installerUri}");
 
                 // First, download the installer to the temp folder.
-                HttpResponseMessage response = await s_httpClient.GetAsync(_installerUri);
-                response.EnsureSuccessStatusCode();
-                using (FileStream fileStream = new FileStream(installerPath, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (HttpResponseMessage response = await s_httpClient.GetAsync(_installerUri))
                 {
-                    await response.Content.CopyToAsync(fileStream);
+                    response.EnsureSuccessStatusCode();
+                    using (FileStream fileStream = new FileStream(installerPath, FileMode.Create, FileAccess.Write, FileShare.None))
+                    {
+                        await response.Content.CopyToAsync(fileStream);
+                    }
                 }
                 logger.Info("New version downloaded to Installer path");
 
                 // Second, run the installer.
-                Process process = new Process();
-                ProcessStartInfo startInfo = new ProcessStartInfo
+                using (Process process = new Process())
                 {
-                    WindowStyle = ProcessWindowStyle.Hidden,
-                    FileName = "cmd.exe",
-                    Arguments = $"/C msiexec /package \"{installerPath}\""
-                };
-                process.StartInfo = startInfo;
-                process.Start();
+                    ProcessStartInfo startInfo = new ProcessStartInfo
+                    {
+                        WindowStyle = ProcessWindowStyle.Hidden,
+                        FileName = "cmd.exe",
+                        Arguments = $"/C msiexec /package \"{installerPath}\""
+                    };
+                    process.StartInfo = startInfo;
+                    process.Start();
+                }
                 logger.Info("Installer MSI successful");
             }
             catch (HttpRequestException e)

@@ -32,6 +32,25 @@ namespace Tests.AddIn
 
             Calculate("H10", "=GetPriceHistoryWithForecast(\"MB-CO-0005\",\"\",\"2024-03-01\",\"2024-03-31\",\"\",\"V\",\"A\",\"\",\"\",\"F24M\",\"TRUE\",\"Date;Mid\")");
             Assert.Equal(new[] { "2024-03-01", "2024-04-01" }, new[] { "H11", "H12" }.Select(Show));
+
+            // No history day in the range: the forecast alone.
+            Calculate("AR1", "=GetPriceHistoryWithForecast(\"MB-CO-0005\",\"\",\"2024-03-20\",\"2024-03-31\",\"\",\"V\",\"A\",\"\",\"\",\"F24M\",\"\",\"Date;Mid\")");
+            Assert.Equal(new[] { "Mid", "2024-04-01", "15.4", "2024-06-01" }, new[] { "AS1", "AR2", "AS2", "AR4" }.Select(Show));
+        }
+
+        [Fact]
+        public void SeveralSymbolsShareTheirRowsAndHeaders()
+        {
+            Assert.Equal("Date", Calculate("AK1", "=GetPriceHistory(\"MB-CO-0005;MB-AL-0001\",\"MonthlyAverage\",\"2024-01-01\",\"2024-03-31\",\"\",\"V\",\"A\",\"\",\"\",\"Date\",\"Period\",\"Mid\")"));
+            Assert.Equal(new[] { "Period", "Mid", "Mid", "2024-01", "2222.0429" }, new[] { "AL1", "AM1", "AN1", "AL2", "AN2" }.Select(Show));
+
+            // A weekend: no row, the headers of each symbol still.
+            Assert.Equal("Mid", Calculate("AK10", "=GetPriceHistory(\"MB-CO-0005;MB-AL-0001\",\"\",\"2024-01-06\",\"2024-01-07\",\"\",\"V\",\"A\",\"\",\"\",\"Mid\")"));
+            Assert.Equal(new[] { "Mid", "" }, new[] { "AL10", "AK11" }.Select(Show));
+
+            // Symbols that run together alike, split elsewhere, are another request.
+            Assert.Equal("Date", Calculate("AK20", "=GetPriceHistory(\"MB-CO-0005;MB-AL-0001\",\"\",\"2024-01-02\",\"2024-01-03\",\"\",\"V\",\"A\",\"\",\"\",\"Date\",\"Mid\")"));
+            Assert.Equal("#N/A Instrument MB-CO-0005MB-AL was not found or is not available to you", Calculate("AK30", "=GetPriceHistory(\"MB-CO-0005MB-AL;-0001\",\"\",\"2024-01-02\",\"2024-01-03\",\"\",\"V\",\"A\",\"\",\"\",\"Date\",\"Mid\")"));
         }
 
         [Fact]

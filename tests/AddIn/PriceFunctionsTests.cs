@@ -28,6 +28,11 @@ namespace Tests.AddIn
             Assert.Equal("AssessmentDate", Show("B10"));
             Assert.Equal("Period", Show("C10"));
             Assert.Equal("", Show("A11"));
+
+            // E45 and AS5 (columns 4 and 44, rows 44 and 4) have bounds whose digits run together alike.
+            Calculate("E45", "=GetInstrumentFields(\"MB-CO-0005\",\"\",\"H\")");
+            Calculate("AS5", "=GetInstrumentFields(\"MB-CO-0005\",\"\",\"H\")");
+            Assert.Equal(("AssessmentDate", "AssessmentDate"), (Show("F45"), Show("AT5")));
         }
 
         [Fact]

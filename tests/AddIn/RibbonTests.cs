@@ -43,6 +43,25 @@ namespace Tests.AddIn
         }
 
         [Fact]
+        public void LogoutEndsLocallyWhenTheSessionIsGoneOrNobodyIsSignedIn()
+        {
+            try
+            {
+                // The sign-in service no longer knows this session, and its end answers 400.
+                RefreshTokenAuthenticator.UpdateTokens(new TokenResponse { TokenType = "Bearer", AccessToken = "ended", IdToken = "ended", RefreshToken = "ended", Expires = 3600 });
+                RefreshTokenAuthenticator.Logout();
+                Assert.False(AuthenticationState.IsAuthenticated);
+
+                RefreshTokenAuthenticator.Logout();
+                Assert.True(ExcelHost.IsVisible("loginButton"));
+            }
+            finally
+            {
+                Assert.True(Example.Program.SignIn("analyst", "analyst-password"));
+            }
+        }
+
+        [Fact]
         public void AnExpiredAccessTokenIsRefreshedWithTheRefreshToken()
         {
             var lifetime = Server.Data.TokenLifetimeSeconds;

@@ -102,8 +102,11 @@ namespace Mind.Tricks.Excel.Extensions
                 var formatKvp = _formatDictionary.FirstOrDefault(kvp => kvp.Value.Contains(reference));
 
                 // Remove any references to reference cell
+                // Lists are copied, never changed in place, since RunFormatSetter may be reading
+                // one it has just taken out on the debouncer's thread.
                 _formatDictionary.AddOrUpdate(formatKvp.Key, new List<ExcelReference>(), (key, references) =>
                 {
+                    references = new List<ExcelReference>(references);
                     references.Remove(reference);
                     return references;
                 });
@@ -117,6 +120,7 @@ namespace Mind.Tricks.Excel.Extensions
 
                 _formatDictionary.AddOrUpdate((format, reference.SheetId), new List<ExcelReference> { reference }, (key, references) =>
                 {
+                    references = new List<ExcelReference>(references);
                     references.Add(reference);
                     return references;
                 });

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using ExcelDna.Integration;
 using Microsoft.Office.Interop.Excel;
 
 namespace Mind.Tricks.Excel.Helpers
@@ -12,7 +13,9 @@ namespace Mind.Tricks.Excel.Helpers
         /// </summary>
         private static readonly Lazy<(string general, string shortDate, string forecastDate)> _defaultShortDateFormat = new Lazy<(string, string, string)>(() =>
         {
-            var excel = new Application();
+            // The running application's settings are read; a new Application would start another,
+            // hidden, spreadsheet process that is never quit.
+            var excel = (Application)ExcelDnaUtil.Application;
             string generalFormat = (string)excel.International[XlApplicationInternational.xlGeneralFormatName];
             var yearCode = (string)excel.International[XlApplicationInternational.xlYearCode];
             var monthCode = (string)excel.International[XlApplicationInternational.xlMonthCode];

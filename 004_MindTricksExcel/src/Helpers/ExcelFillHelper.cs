@@ -166,10 +166,9 @@ namespace Mind.Tricks.Excel.Helpers
             if (rowsCount == 0)
                 return;
 
-            // The width comes from the longest history list only; forecast lists are not checked.
-            // A forecast day with more items than this would index past the array. On an empty
-            // values dictionary, FirstOrDefault returns null and .Count() throws.
-            var maxElements = values.Values.OrderByDescending(list => list.Count).FirstOrDefault().Count();
+            // The width comes from the longest history or forecast list, so a request with forecast
+            // days and no history days still has one.
+            var maxElements = values.Values.Concat(forecastValues.Values).OrderByDescending(list => list.Count).FirstOrDefault().Count();
             // columnsCount * maxElements is the width; Date/Period appear only once, so the
             // trailing columns the array reserves for them stay null.
             var tableData = GetTableData(excelReference, direction, rowsCount, fieldsCount * maxElements, 0, 1);
@@ -590,10 +589,9 @@ namespace Mind.Tricks.Excel.Helpers
                         : dataCollection.SelectMany(x => x.Value.DatesInDescOrder).Where(d => d <= DateTime.Now.Date).Distinct();
                 if (parameters.Order != Order.Descending)
                 {
-                    // Reverse assumes the distinct dates arrive newest first, as DatesInDescOrder
-                    // suggests. Under ValueOnly, the order instead depends on the order of the
-                    // Prices dictionary.
-                    return dates.Reverse();
+                    // Sorted, since several symbols, or the Prices dictionary under ValueOnly, give
+                    // dates in no set order.
+                    return dates.OrderBy(d => d);
                 }
                 else
                 {
@@ -1057,7 +1055,7 @@ namespace Mind.Tricks.Excel.Helpers
                 IEnumerable<DateTime> processed;
                 if (parameters.Order != Order.Descending)
                 {
-                    processed = dates.Reverse();
+                    processed = dates.OrderBy(d => d);
                 }
                 else
                 {

@@ -90,7 +90,7 @@ namespace Mind.Tricks.Excel.Providers
             {
                 try
                 {
-                    var registryKey = Registry.CurrentUser.OpenSubKey(RegistryKeyPath);
+                    using var registryKey = Registry.CurrentUser.OpenSubKey(RegistryKeyPath);
                     // Only a DWORD value of exactly 1 disables updates; a missing key or value
                     // counts as enabled.
                     var value = (int?)(registryKey?.GetValue(DisableUpdatesKey)) ?? 0; 

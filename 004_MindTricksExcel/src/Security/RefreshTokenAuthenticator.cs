@@ -55,10 +55,6 @@ namespace Mind.Tricks.Excel.Security
 
         public static void UpdateTokens(TokenResponse response)
         {
-            // Set before the tokens are stored, so the expiry always matches the token being
-            // stored.
-            s_expiryDate = DateTime.UtcNow.AddSeconds(response.Expires * TokenExpiryModifier);
-
             var bytesOfIdToken = Encoding.Unicode.GetBytes(response.IdToken?.ToString() ?? string.Empty);
             // Stored as the full header value, so a type of "Bearer" and token "abc" give "Bearer
             // abc".
@@ -66,6 +62,8 @@ namespace Mind.Tricks.Excel.Security
 
             s_idToken = ProtectedData.Protect(bytesOfIdToken, s_entropy, DataProtectionScope.CurrentUser);
             s_accessToken = ProtectedData.Protect(bytesOfAccessToken, s_entropy, DataProtectionScope.CurrentUser);
+            // Set after the tokens, so a request that sees the new expiry also sends the new token.
+            s_expiryDate = DateTime.UtcNow.AddSeconds(response.Expires * TokenExpiryModifier);
 
             // The refresh token goes to the token store rather than the in-memory fields.
             TokenStoreWrapper.Current.TokenStore.EncryptAndStoreRefreshToken(response.RefreshToken);
@@ -78,8 +76,16 @@ namespace Mind.Tricks.Excel.Security
             // invalidated at the end of this method.
             RevokeRefreshToken(ApplicationContext.Current.SettingsProvider.ClientId, ApplicationContext.Current.SettingsProvider.ClientSecret);
             // Runs while the access token is still set, since the end-session call needs it and
-            // returns early when it is null.
-            LogoutFromAuthServer();
+            // returns early when it is null. Its failures are logged so that the tokens are still
+            // cleared.
+            try
+            {
+                LogoutFromAuthServer();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+            }
 
             // Clearing the token and resetting the expiry makes ValidateAccessToken fail, so the
             // next request has to refresh.
@@ -152,17 +158,18 @@ namespace Mind.Tricks.Excel.Security
         
         private static void RevokeRefreshToken(string clientId, string clientSecret)
         {
-            var payload = new List<KeyValuePair<string, string>>
-            {
-                new KeyValuePair<string, string>("token", TokenStoreWrapper.Current.TokenStore.DecryptAndRetrieveRefreshToken()),
-                new KeyValuePair<string, string>("token_type_hint", "refresh_token"),
-                new KeyValuePair<string, string>("client_id", clientId),
-                new KeyValuePair<string, string>("client_secret", clientSecret)
-            };
-
-            // Revocation failures are logged and swallowed so that logout still completes.
+            // Revocation failures, a missing refresh token among them, are logged and swallowed so
+            // that logout still completes.
             try
             {
+                var payload = new List<KeyValuePair<string, string>>
+                {
+                    new KeyValuePair<string, string>("token", TokenStoreWrapper.Current.TokenStore.DecryptAndRetrieveRefreshToken()),
+                    new KeyValuePair<string, string>("token_type_hint", "refresh_token"),
+                    new KeyValuePair<string, string>("client_id", clientId),
+                    new KeyValuePair<string, string>("client_secret", clientSecret)
+                };
+
                 var revocationRequest = new RevocationRequest();
             
                 revocationRequest.Revoke(ApplicationContext.Current.SettingsProvider.RevocationUri, payload);

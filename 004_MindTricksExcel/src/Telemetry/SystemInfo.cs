@@ -101,7 +101,7 @@ namespace Mind.Tricks.Excel.Telemetry
         return "4.6";
       }
 
-      if (releaseKey >= 393295)
+      if (releaseKey >= 379893)
       {
         return "4.5.2";
       }

@@ -81,6 +81,8 @@ namespace Mind.Tricks.Excel.Update
       catch (Exception)
       {
         MessageBox.Show("Could not reach file server");
+        // The caller shows its error state and keeps the window open.
+        throw;
       }
     }
 

@@ -123,7 +123,7 @@ namespace Mind.Tricks.Excel.ViewModels
     /// </summary>
     private bool _loaded;
 
-    private static string _tempWebCacheDir;
+    private string _tempWebCacheDir;
     private CoreWebView2Environment _webView2Environment;
 
     public LoginViewModel(IAuthRequest authRequest)
@@ -150,7 +150,8 @@ namespace Mind.Tricks.Excel.ViewModels
         // between sessions.
         _tempWebCacheDir =
           Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")); // a unique directory path
-        _webView2Environment = await CoreWebView2Environment.CreateAsync(null, _tempWebCacheDir);
+        // The continuation must not wait for the UI thread, which the constructor blocks.
+        _webView2Environment = await CoreWebView2Environment.CreateAsync(null, _tempWebCacheDir).ConfigureAwait(false);
 
         return _webView2Environment != null;
       }

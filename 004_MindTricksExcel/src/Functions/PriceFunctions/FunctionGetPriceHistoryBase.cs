@@ -114,9 +114,10 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
             ? priceRows.OrderByDescending(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value)
             : ReverseOrder(priceRows.OrderByDescending(kvp => kvp.Key)).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
 
-        // Header repeats follow the longest row; this throws if there are no rows at all.
+        // Header repeats follow the longest row; with no rows at all each instrument still gets its
+        // headers.
         var instrumentCount = priceRows.Values.OrderByDescending(list => list.Count)
-                        .FirstOrDefault()!.Count;
+                        .FirstOrDefault()?.Count ?? listOfPrices.Count;
         string[] headers =
            Enumerable.Repeat(parameters.RequestedFields.Where(x => x != "Date" && x != "Period"), instrumentCount).SelectMany(arr => arr).ToArray();
         if (parameters.RequestedFields.Contains("Date"))
@@ -126,13 +127,15 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
             Array.Copy(headers, 0, newHeaders, 1, headers.Length);
             headers = newHeaders;
         }
-        // Period is inserted after Date, so when both are requested the order is Period, Date,
-        // then the value fields.
+        // Period goes before or after Date as they were requested, the order in which their values
+        // are written, then the value fields.
         if (parameters.RequestedFields.Contains("Period"))
         {
+            var periodIndex = headers.FirstOrDefault() == "Date" && Array.IndexOf(parameters.RequestedFields, "Date") < Array.IndexOf(parameters.RequestedFields, "Period") ? 1 : 0;
             string[] newHeaders = new string[headers.Length + 1];
-            newHeaders[0] = "Period";
-            Array.Copy(headers, 0, newHeaders, 1, headers.Length);
+            Array.Copy(headers, 0, newHeaders, 0, periodIndex);
+            newHeaders[periodIndex] = "Period";
+            Array.Copy(headers, periodIndex, newHeaders, periodIndex + 1, headers.Length - periodIndex);
             headers = newHeaders;
         }
 

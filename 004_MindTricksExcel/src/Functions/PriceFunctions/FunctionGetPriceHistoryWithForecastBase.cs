@@ -136,8 +136,9 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 priceRows = ExcelFillHelper.ReorderRows(priceRows, parameters.Order);
                 forecastPriceRows = ExcelFillHelper.ReorderRows(forecastPriceRows, parameters.Order);
 
-                // The column count is the widest row, and it is zero if there are no rows.
-                int headerColumnCount = priceRows.Values.OrderByDescending(l => l.Count).FirstOrDefault()?.Count ?? 0;
+                // The column count is the widest history or forecast row, and it is zero if there
+                // are no rows.
+                int headerColumnCount = priceRows.Values.Concat(forecastPriceRows.Values).OrderByDescending(l => l.Count).FirstOrDefault()?.Count ?? 0;
                 List<string> headers = ExcelFillHelper.BuildHeaders(
                     parameters,
                     headerColumnCount,

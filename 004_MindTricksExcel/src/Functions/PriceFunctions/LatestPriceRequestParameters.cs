@@ -36,10 +36,10 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         public string TargetUnitOfMeasure { get; set; }
 
         /// <inheritdoc />
-        public override string CacheKey => base.CacheKey +
-            Symbol +
-            PriceCalculationType +
-            TargetCurrency +
-            TargetUnitOfMeasure;
+        public override string CacheKey => string.Join("|", base.CacheKey,
+            Symbol,
+            PriceCalculationType,
+            TargetCurrency,
+            TargetUnitOfMeasure);
     }
 }

@@ -44,10 +44,10 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 
         /// <summary>
         /// Direction, Order and RequestedFields are not in the key, so requests that differ only in
-        /// these share a cached result. Symbols are joined with no separator, so ["AB","C"] and
-        /// ["A","BC"] both give "ABC".
+        /// these share a cached result. Symbols and the parts are separated, so ["AB","C"] and
+        /// ["A","BC"] give two keys.
         /// </summary>
-        public override string CacheKey => base.CacheKey + String.Join(String.Empty, Symbols) + StartDate.Date + EndDate.Date + PriceCalculationType + FillSetting + TargetCurrency + TargetUnitOfMeasure + IncludePreliminary;
+        public override string CacheKey => String.Join("|", base.CacheKey, String.Join(";", Symbols), StartDate.Date, EndDate.Date, PriceCalculationType, FillSetting, TargetCurrency, TargetUnitOfMeasure, IncludePreliminary);
 
 
         public string[] RequestedFields { get; private set; }

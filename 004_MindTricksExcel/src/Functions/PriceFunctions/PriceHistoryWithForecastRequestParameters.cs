@@ -40,15 +40,15 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         public string FieldReturned { get; set; }
 
         /// <summary>
-        /// The cache key is plain concatenation with no separators. For example, symbols "AB","C"
-        /// and "A","BC" give the same text. Any new parameter that changes the result must be added
-        /// here or stale data is served.
+        /// The cache key joins the parameters with separators, so symbols "AB","C" and "A","BC",
+        /// or a currency and unit that run together alike, give two keys. Any new parameter that
+        /// changes the result must be added here or stale data is served.
         /// </summary>
-        public override string CacheKey => base.CacheKey + string.Join(string.Empty, Symbols) + StartDate.Date.ToString()
-                                                         + EndDate.Date.ToString() + PriceCalculationType + FillSetting.ToString()
-                                                         + TargetCurrency + TargetUnitOfMeasure + IncludePreliminary.ToString()
-                                                         + ForecastType + HidePreliminary.ToString() + FieldReturned
-                                                         + string.Join(string.Empty, RequestedFields);
+        public override string CacheKey => string.Join("|", base.CacheKey, string.Join(";", Symbols), StartDate.Date.ToString()
+                                                         , EndDate.Date.ToString(), PriceCalculationType, FillSetting.ToString()
+                                                         , TargetCurrency, TargetUnitOfMeasure, IncludePreliminary.ToString()
+                                                         , ForecastType, HidePreliminary.ToString(), FieldReturned
+                                                         , string.Join(";", RequestedFields));
 
         public string[] RequestedFields { get; private set; }
 

@@ -8,9 +8,9 @@ namespace Mind.Tricks.Excel.Models.Requests
 
         /// <summary>
         /// Combines the request type key with the caller's cell bounds, so the same request from
-        /// two different ranges gets two distinct keys.
+        /// two different ranges, on one sheet or two, gets two distinct keys.
         /// </summary>
         public string GetCellBoundUniqueKey(ExcelReference caller) => 
-            CacheKey + "LoopProtector" + caller.ColumnFirst + caller.ColumnLast + caller.RowFirst + caller.RowLast;
+            CacheKey + "LoopProtector" + caller.SheetId + ":" + caller.ColumnFirst + ":" + caller.ColumnLast + ":" + caller.RowFirst + ":" + caller.RowLast;
     }
 }
