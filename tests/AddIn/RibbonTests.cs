@@ -91,10 +91,8 @@ namespace Tests.AddIn
             {
                 var about = new AboutViewModel { ShowAboutInfo = true };
                 about.CheckUpdateCommand.Execute(null);
-                while (about.ShowLoader)
-                {
-                    Thread.Sleep(20);
-                }
+                // The loader ends before the result is shown, so wait for the box that shows it.
+                Assert.True(SpinWait.SpinUntil(() => about.ShowUpgradeBox || about.ShowMessageBox, 10000));
                 return about;
             }
 
