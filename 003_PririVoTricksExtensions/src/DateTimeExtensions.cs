@@ -2,11 +2,11 @@ using System;
 
 namespace PririVo.Tricks.Extensions
 {
-    
     public static class DateTimeExtensions
     {
         /// <summary>
-        /// One second short of a full day, so the end of day is 23:59:59 and not the next midnight.
+        /// Seconds in a full day; the end of day is one second short of it, 23:59:59 and not the
+        /// next midnight.
         /// </summary>
         private const int SecondsInDay = 86400;
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 
@@ -17,9 +18,7 @@ namespace PririVo.Tricks.Extensions
             }
 
             // Null when the member has no Description attribute.
-            var description = memInfo.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>()?.Description;
-
-            return description;
+            return memInfo.GetCustomAttribute<DescriptionAttribute>()?.Description;
         }
     }
 }

@@ -46,12 +46,10 @@ namespace PririVo.Tricks.Extensions
             }
         }
 
-        private static TItem ChooseOneBetweenDuplicates<TItem>(List<TItem> duplicates, Func<TItem, TItem, TItem> choosingPredicate)
+        private static TItem ChooseOneBetweenDuplicates<TItem>(List<TItem> duplicates, Func<TItem, TItem, TItem> chooseItemFunction)
         {
-            var firstDuplicate = duplicates.First();
-
             // Seeding with the first element compares it with itself once before the others.
-            return duplicates.Aggregate(firstDuplicate, choosingPredicate);
+            return duplicates.Aggregate(duplicates.First(), chooseItemFunction);
         }
     }
 }

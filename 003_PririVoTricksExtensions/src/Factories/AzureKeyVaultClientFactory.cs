@@ -1,3 +1,5 @@
+using System;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Microsoft.Azure.KeyVault;
 using Microsoft.Azure.KeyVault.Models;
@@ -24,8 +26,7 @@ namespace PririVo.Tricks.Extensions.Factories
             var jsonWebKey = new JsonWebKey(JsonConvert.SerializeObject(key.Key)) { Kid = key.Key.Kid.Substring(key.Key.Kid.LastIndexOf('/') + 1) };
             // Only the public exponent and modulus are copied, so this key can verify signatures
             // but not sign.
-            var signingKey = new RsaSecurityKey(new System.Security.Cryptography.RSAParameters { Exponent = Base64UrlEncoder.DecodeBytes(jsonWebKey.E), Modulus = Base64UrlEncoder.DecodeBytes(jsonWebKey.N) }) { KeyId = jsonWebKey.Kid };
-            return signingKey;
+            return new RsaSecurityKey(new RSAParameters { Exponent = Base64UrlEncoder.DecodeBytes(jsonWebKey.E), Modulus = Base64UrlEncoder.DecodeBytes(jsonWebKey.N) }) { KeyId = jsonWebKey.Kid };
         }
 
         private static async Task<string> GetTokenAsync(string authority, string resource, string adAppId, string adAppSecret)
@@ -38,7 +39,7 @@ namespace PririVo.Tricks.Extensions.Factories
             // no token.
             if (accessToken == null)
             {
-                throw new System.InvalidOperationException("Failed to obtain the JWT token");
+                throw new InvalidOperationException("Failed to obtain the JWT token");
             }
 
             return accessToken.AccessToken;
