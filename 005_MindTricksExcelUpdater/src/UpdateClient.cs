@@ -17,8 +17,7 @@ namespace Mind.Tricks.Excel.Updater
 
         private static readonly HttpClient s_httpClient = new HttpClient();
         private static readonly string s_tempFolderPath = Path.GetTempPath();
-        private static readonly string s_installerFileName = "ExcelAddin.msi";
-
+        private const string InstallerFileName = "ExcelAddin.msi";
 
         public UpdateClient(IUpdateConfig config)
         {
@@ -55,7 +54,7 @@ namespace Mind.Tricks.Excel.Updater
         {
             try
             {
-                string installerPath = Path.Combine(s_tempFolderPath, s_installerFileName);
+                string installerPath = Path.Combine(s_tempFolderPath, InstallerFileName);
                 logger.Info($"Local Installer path set to {installerPath}");
                 logger.Info($"Installer URI set to {_installerUri}");
 
@@ -73,21 +72,15 @@ namespace Mind.Tricks.Excel.Updater
                 // Second, run the installer.
                 using (Process process = new Process())
                 {
-                    ProcessStartInfo startInfo = new ProcessStartInfo
+                    process.StartInfo = new ProcessStartInfo
                     {
                         WindowStyle = ProcessWindowStyle.Hidden,
                         FileName = "cmd.exe",
                         Arguments = $"/C msiexec /package \"{installerPath}\""
                     };
-                    process.StartInfo = startInfo;
                     process.Start();
                 }
                 logger.Info("Installer MSI successful");
-            }
-            catch (HttpRequestException e)
-            {
-                logger.Error(e);
-                throw;
             }
             catch (Exception e)
             {
