@@ -5,7 +5,7 @@ namespace PririVo.Tricks.Data.Domain.Models.Instruments
     /// <summary>
     /// Analytics metadata adds the forecast type ids to the common symbol.
     /// </summary>
-    public interface IInstrumentAnalyticsMetadata : IInsturmentCommonMetadata
+    public interface IInstrumentAnalyticsMetadata : IInstrumentCommonMetadata
     {
         ICollection<string> ForecastTypeIds { get; }
     }

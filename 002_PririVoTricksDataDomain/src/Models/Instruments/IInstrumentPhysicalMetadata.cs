@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
+
 namespace PririVo.Tricks.Data.Domain.Models.Instruments
 {
     /// <summary>
     /// Physical instrument metadata; most reference items appear as a name, an id and a URI.
     /// </summary>
-    public interface IInstrumentPhysicalMetadata : IInsturmentCommonMetadata
+    public interface IInstrumentPhysicalMetadata : IInstrumentCommonMetadata
     {
         string Commodity { get; }
         string CommodityId { get; }
         string CommodityUri { get; }
-       // The preferred currency for displaying prices for this instrument
+        // The preferred currency for displaying prices for this instrument
         string Currency { get; }
         string CurrencyId { get; }
         string CurrencyUri { get; }

@@ -3,7 +3,7 @@ namespace PririVo.Tricks.Data.Domain.Models.Instruments
     /// <summary>
     /// Symbol shared by every instrument metadata kind.
     /// </summary>
-    public interface IInsturmentCommonMetadata
+    public interface IInstrumentCommonMetadata
     {
         string Symbol { get; }
     }
