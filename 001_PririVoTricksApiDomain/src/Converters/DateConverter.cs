@@ -9,7 +9,7 @@ namespace PririVo.Tricks.Api.Domain.Converters
     {
         public DateConverter()
         {
-            DateTimeFormat = "yyyy-MM-dd";
+            DateTimeFormat = Constants.DefaultDateFormat;
         }
     }
 }

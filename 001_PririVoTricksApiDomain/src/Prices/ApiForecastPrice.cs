@@ -14,15 +14,15 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public DateTimeOffset Date { get; set; }
 
         /// <summary>The low price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         public virtual decimal Low { get; set; }
 
         /// <summary>The mid price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         public virtual decimal Mid { get; set; }
 
         /// <summary>The high price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         public virtual decimal High { get; set; }
     }
 }

@@ -82,12 +82,12 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public string TradeLog { get; set; }
 
         /// <summary>Change in the low price, against the price as it was before said low price was published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? LowChangeSincePrevious { get; set; }
 
         /// <summary>Change in the low price, against the previous non-preliminary low price published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? LowChangeSincePreviousNonPreliminary { get; set; }
 
@@ -101,12 +101,12 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public decimal? LowChangeSincePreviousNonPreliminaryProportion { get; set; }
 
         /// <summary>Change in the mid price, against the price as it was before said mid price was published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? MidChangeSincePrevious { get; set; }
 
         /// <summary>Change in the mid price, against the previous non-preliminary mid price published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? MidChangeSincePreviousNonPreliminary { get; set; }
 
@@ -119,12 +119,12 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public decimal? MidChangeSincePreviousNonPreliminaryProportion { get; set; }
 
         /// <summary>Change in the high price, against the price as it was before said high price was published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? HighChangeSincePrevious { get; set; }
 
         /// <summary>Change in the high price, against the previous non-preliminary high price published.</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public virtual decimal? HighChangeSincePreviousNonPreliminary { get; set; }
 
@@ -140,7 +140,7 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public IApiChangeYearAgo ChangeYearAgo { get; set; }
 
         /// <summary>Change in the low price if the asking date is fixed</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public decimal? LowChangeSinceYearAgo { get; set; }
 
@@ -149,7 +149,7 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public decimal? LowChangeSinceYearAgoProportion { get; set; }
 
         /// <summary>Change in the mid price if the asking date is fixed</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public decimal? MidChangeSinceYearAgo { get; set; }
 
@@ -158,7 +158,7 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public decimal? MidChangeSinceYearAgoProportion { get; set; }
 
         /// <summary>Change in the high price if the asking date is fixed</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 2)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PricePrecision)]
         [OptionalField]
         public decimal? HighChangeSinceYearAgo { get; set; }
 

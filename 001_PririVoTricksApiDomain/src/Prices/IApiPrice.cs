@@ -139,7 +139,6 @@ namespace PririVo.Tricks.Api.Domain.Prices
 
         [JsonProperty(Order = 190)]
         [JsonConverter(typeof(RoundingJsonConverter), 6)]
-
         decimal? MidChangeSinceYearAgoProportion { get; set; }
 
         [JsonProperty(Order = 200)]

@@ -14,15 +14,15 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public DateTimeOffset Date { get; set; }
 
         /// <summary>The low price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal Low { get; set; }
 
         /// <summary>The mid price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal Mid { get; set; }
 
         /// <summary>The high price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal High { get; set; }
     }
 }

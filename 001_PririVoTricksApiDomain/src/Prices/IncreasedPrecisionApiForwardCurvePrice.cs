@@ -16,15 +16,15 @@ namespace PririVo.Tricks.Api.Domain.Prices
         public string ForwardMonth { get; set; }
 
         /// <summary>The low price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal Low { get; set; }
-        /// <summary>The mid price</summary>
 
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        /// <summary>The mid price</summary>
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal Mid { get; set; }
 
         /// <summary>The high price</summary>
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal High { get; set; }
         /// <summary>
         /// Exchange contract identifiers for this point, with no rounding or optional handling
@@ -36,17 +36,17 @@ namespace PririVo.Tricks.Api.Domain.Prices
 
         /// <summary>The low change since published value</summary>
         [OptionalField]
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal? LowChangeSincePrevious { get; set; }
 
         /// <summary>The mid change since published value</summary>
         [OptionalField]
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal? MidChangeSincePrevious { get; set; }
 
         /// <summary>The high change since published value</summary>
         [OptionalField]
-        [JsonConverter(typeof(RoundingJsonConverter), 10)]
+        [JsonConverter(typeof(RoundingJsonConverter), Constants.PriceIncreasedPrecision)]
         public decimal? HighChangeSincePrevious { get; set; }
     }
 }
