@@ -1,10 +1,8 @@
+using System;
 using Newtonsoft.Json;
 
 namespace PririVo.Tricks.Api.Domain.Converters
 {
-    using System;
-    using Newtonsoft.Json.Converters;
-
     /// <summary>
     /// Lets a property typed as an interface or base be read and written as the concrete class T.
     /// </summary>

@@ -9,9 +9,9 @@ namespace PririVo.Tricks.Api.Domain.References
 {
     public class ApiReferenceDataJsonConverter : JsonConverter
     {
-        public override Boolean CanConvert(Type objectType) => objectType == typeof(ApiReferenceData);
+        public override bool CanConvert(Type objectType) => objectType == typeof(ApiReferenceData);
 
-        public override Object ReadJson(JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer)
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             // The whole object is loaded first so that "type" can be read before "items", whatever
             // their order in the payload.
@@ -32,7 +32,7 @@ namespace PririVo.Tricks.Api.Domain.References
 
             // Enum.TryParse is case-sensitive here, and a numeric string also parses even when it
             // names no defined member.
-            if (!Enum.TryParse(typeToken.Value<String>(), out ApiReferenceDataType referenceType))
+            if (!Enum.TryParse(typeToken.Value<string>(), out ApiReferenceDataType referenceType))
             {
                 throw new JsonSerializationException("Unexpected reference type:" + typeToken);
             }
@@ -42,27 +42,22 @@ namespace PririVo.Tricks.Api.Domain.References
             // Each child of "items" becomes one record of the chosen type, and an empty array
             // yields an empty Items array. Passing the serializer keeps its settings and
             // converters for the nested records.
-            ReferenceData[] items = itemsToken.Select(jsonItem =>
-            {
-                return (ReferenceData)jsonItem.ToObject(referenceClrType, serializer);
-            }).ToArray();
+            ReferenceData[] items = itemsToken.Select(jsonItem => (ReferenceData)jsonItem.ToObject(referenceClrType, serializer)).ToArray();
 
-            ApiReferenceData referenceData = new ApiReferenceData
+            return new ApiReferenceData
             {
                 Type = referenceType,
                 Items = items
             };
-
-            return referenceData;
         }
 
         /// <summary>
         /// With CanWrite false, Json.NET serializes ApiReferenceData without this converter, so
         /// WriteJson is not reached through it.
         /// </summary>
-        public override Boolean CanWrite => false;
+        public override bool CanWrite => false;
 
-        public override void WriteJson(JsonWriter writer, Object value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             throw new NotSupportedException();
         }
@@ -79,8 +74,8 @@ namespace PririVo.Tricks.Api.Domain.References
                 case ApiReferenceDataType.Incoterm: return typeof(ApiIncotermReferenceData);
                 case ApiReferenceDataType.Commodity: return typeof(ApiCommodityReferenceData);
                 case ApiReferenceDataType.CalendarType: return typeof(ApiCalendarTypeReferenceData);
-                case ApiReferenceDataType.PriceCalculationType:return typeof(ApiPriceCalculationTypeReferenceData);
-                default: return typeof(PririVo.Tricks.Data.Domain.Models.References.ReferenceData);
+                case ApiReferenceDataType.PriceCalculationType: return typeof(ApiPriceCalculationTypeReferenceData);
+                default: return typeof(ReferenceData);
             }
         }
     }
