@@ -72,7 +72,7 @@ namespace Mind.Tricks.Excel.DataStreaming
         public async Task<(ReferencesResponseModel References, object Error)> AddReferenceDataRequest(
             ReferenceDataType referenceDataType )
         {
-            var request = GetRequest("References").AddOrUpdateTypesParameter(referenceDataType);
+            var request = GetRequest(CommonValues.Rest.ReferencesRoute).AddOrUpdateTypesParameter(referenceDataType);
 
             var response = await Enqueue<ReferencesResponseModel>(request);
 
@@ -94,7 +94,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             string targetCurrency = null,
             string targetUnitOfMeasure = null )
         {
-            var request = GetRequest("Prices/history")
+            var request = GetRequest(CommonValues.Rest.HistoricalPriceByDateRoute)
                 .AddOrUpdateInstrumentSymbolsParameter(symbol)
                 .AddOrUpdateStartDateParameter(startDate)
                 .AddOrUpdateFillSettingsParameter(fillSetting)
@@ -151,7 +151,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             bool hidePreliminary = false,
             string fieldReturned = null)
         {           
-            var request = GetRequest("Prices/history")
+            var request = GetRequest(CommonValues.Rest.HistoricalPriceByDateRoute)
                 .AddOrUpdateInstrumentSymbolsParameter(symbol)
                 .AddOrUpdateStartDateParameter(startDate)
                 .AddOrUpdateFillSettingsParameter(fillSetting)
@@ -182,9 +182,9 @@ namespace Mind.Tricks.Excel.DataStreaming
                 // Truncation is skipped when the caller asked for dates, so the exact dates stay
                 // visible.
                 if (!ExcelFillHelper.HasDate(requestedFields) && (
-                            priceCalculationType == "QuarterlyAverage" ||
-                            priceCalculationType == "YearlyAverage" ||
-                            priceCalculationType == "MonthlyAverage"
+                            priceCalculationType == CommonValues.PriceCalculationTypeQuarterlyAverage ||
+                            priceCalculationType == CommonValues.PriceCalculationTypeYearlyAverage ||
+                            priceCalculationType == CommonValues.PriceCalculationTypeMonthlyAverage
                     ))
                 {
                     // Averages are keyed by period, so without a date column each date is moved to
@@ -247,7 +247,7 @@ namespace Mind.Tricks.Excel.DataStreaming
 
         public async Task<(List<ApiInstrument> Instruments, object Error)> AddInstrumentsRequest(string metadata)
         {
-            var request = GetRequest("Instruments")
+            var request = GetRequest(CommonValues.Rest.AvailableInstrumentsRoute)
                 .AddOrUpdateOptionalFieldsParameter(OptionalFieldsHelper.InstrumentOptionalFields)
                 .AddDiagnosticHeaders(metadata);
 
@@ -273,10 +273,10 @@ namespace Mind.Tricks.Excel.DataStreaming
                 case ResponseStatus.Completed:
                     return IsSuccessfulStatusCode(out error, response);
                 case ResponseStatus.TimedOut:
-                    error = "#N/A Timeout";
+                    error = CommonValues.Messages.Errors.TimeOut;
                     return true;
                 default:
-                    error = "#N/A N/A";
+                    error = CommonValues.Messages.Errors.Unknown;
                     return true;
             }
         }
@@ -314,7 +314,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 return CommonValues.Messages.Errors.NoPricesForCalculationType(priceCalculationType);
             }
 
-            return "#N/A N/A";
+            return CommonValues.Messages.Errors.Unknown;
         }
 
         internal static bool ErrorEqualityPredicate(
@@ -354,7 +354,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 return CommonValues.Messages.Errors.Error(dataErrorMessage);
             }
 
-            return "#N/A N/A";
+            return CommonValues.Messages.Errors.Unknown;
         }
 
         /// <summary>
@@ -520,7 +520,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             // typed path which reports timeouts separately.
             if (response.ResponseStatus != ResponseStatus.Completed)
             {
-                return (null, "#N/A N/A");
+                return (null, CommonValues.Messages.Errors.Unknown);
             }
 
             switch (response.StatusCode)
@@ -533,13 +533,13 @@ namespace Mind.Tricks.Excel.DataStreaming
                     // the server error cases use the transport error message.
                     return (null, CommonValues.Messages.Errors.ServerError(response.Content));
                 case HttpStatusCode.Unauthorized:
-                    return (null, "#N/A Log in required");
+                    return (null, CommonValues.Messages.Errors.Unauthorized);
                 case HttpStatusCode.NotFound:
                 case HttpStatusCode.InternalServerError:
                 case HttpStatusCode.GatewayTimeout:
                     return (null, CommonValues.Messages.Errors.ServerError(response.ErrorMessage));
                 default:
-                    return (null, "#N/A N/A");
+                    return (null, CommonValues.Messages.Errors.Unknown);
             }
         }
 
@@ -560,7 +560,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                     statusCodeError = GetErrorFromInvalidParameters<T>(response.Data as InvalidParametersResponseModel);
                     return true;
                 case HttpStatusCode.Unauthorized:
-                    statusCodeError = "#N/A Log in required";
+                    statusCodeError = CommonValues.Messages.Errors.Unauthorized;
                     return true;
                 case HttpStatusCode.NotFound:
                 case HttpStatusCode.InternalServerError:
@@ -568,7 +568,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                     statusCodeError = CommonValues.Messages.Errors.ServerError(response.ErrorMessage);
                     return true;
                 default:
-                    statusCodeError = "#N/A N/A";
+                    statusCodeError = CommonValues.Messages.Errors.Unknown;
                     return true;
             }
         }
@@ -581,9 +581,9 @@ namespace Mind.Tricks.Excel.DataStreaming
         {
             string message;
             var paramInfo = invalidParametersModel?.InvalidParameters?.FirstOrDefault();
-            if (paramInfo?.Parameter == "priceCalculationType")
+            if (paramInfo?.Parameter == CommonValues.Rest.PriceCalculationTypeParameter)
             {
-                message = "#N/A Price calculation type not found";
+                message = CommonValues.Messages.Errors.NoPriceCalculationType;
             }
             else
             {

@@ -51,14 +51,14 @@ namespace Mind.Tricks.Excel.DataStreaming
 
             // Fallback when the instrument is absent and the service gave no message for the
             // symbol; blank or whitespace-only messages also land here.
-            return "#N/A N/A";
+            return CommonValues.Messages.Errors.Unknown;
         }
 
         private class BundledInstrumentsRequest : BundledRequest
         {
 
             public BundledInstrumentsRequest(IEnumerable<DebouncedInstrumentRequestParameters> parameters)
-                : base("Instruments")
+                : base(CommonValues.Rest.AvailableInstrumentsRoute)
             {
                 // Reuses the sequence when it is already a list so it is enumerated once; the
                 // Skip/Take bundles are not lists and get copied.

@@ -64,7 +64,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             // A default Date means no specific date was asked, so the first price returned counts.
             // Otherwise dates match on calendar day only, ignoring time and offset.
             response = instrumentData?.Prices?.FirstOrDefault(p => (requestParameters.Date == default(DateTimeOffset)
-                                                                    || p.RequestedDate.ToString("yyyy-MM-dd") == requestParameters.Date.ToString("yyyy-MM-dd")));
+                                                                    || p.RequestedDate.ToString(CommonValues.RequestDateFormat) == requestParameters.Date.ToString(CommonValues.RequestDateFormat)));
 
             return response != null;
         }
@@ -88,7 +88,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 return ApiRequestQueue.GetNoPriceError(instrumentData.FirstDate, requestParameters.Date, requestParameters.PriceCalculationType, requestParameters.TargetCurrency);
             }
 
-            return "#N/A N/A";
+            return CommonValues.Messages.Errors.Unknown;
         }
 
         private ApiInstrumentPrices GetInstrumentPricesFromRestResponse(IRestResponse<InstrumentPricesResponseModel> response, DebouncedPriceRequestParameters requestParameters)
@@ -102,7 +102,7 @@ namespace Mind.Tricks.Excel.DataStreaming
         {
 
             public BundledPricesRequest(IEnumerable<DebouncedPriceRequestParameters> parameters)
-                : base("Prices")
+                : base(CommonValues.Rest.PricesRoute)
             {
                 var parametersList = parameters as IList<DebouncedPriceRequestParameters>
                                      ?? parameters.ToList();

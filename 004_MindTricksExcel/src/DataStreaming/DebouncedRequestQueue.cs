@@ -97,7 +97,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             catch (Exception e)
             {
                 Logger.Error(e);
-                bundle.ForEach(requestParameters => completions[requestParameters].TrySetResult((default, "#N/A N/A")));
+                bundle.ForEach(requestParameters => completions[requestParameters].TrySetResult((default, CommonValues.Messages.Errors.Unknown)));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Helpers;
 using Mind.Tricks.Excel.Models.Requests;
 using RestSharp;
@@ -30,26 +31,26 @@ namespace Mind.Tricks.Excel.Extensions
         {
             // Symbols are joined with commas into one value; an empty sequence yields an empty
             // parameter.
-            return request.AddOrUpdateParameter("symbols", string.Join(RestParameterSeparator, symbols));
+            return request.AddOrUpdateParameter(CommonValues.Rest.InstrumentSymbolsParameter, string.Join(RestParameterSeparator, symbols));
         }
 
         internal static IRestRequest AddOrUpdateDatesParameter(this IRestRequest request,
                                                                IEnumerable<DateTimeOffset> dates)
         {
             // Dates are sent as yyyy-MM-dd; the offset is dropped, not converted.
-            return request.AddOrUpdateDatesParameter(dates.Select(d => d.ToString("yyyy-MM-dd")));
+            return request.AddOrUpdateDatesParameter(dates.Select(d => d.ToString(CommonValues.RequestDateFormat)));
         }
 
         internal static IRestRequest AddOrUpdateDatesParameter(this IRestRequest request,
                                                                IEnumerable<string> dates)
         {
-            return request.AddOrUpdateParameter("dates", string.Join(RestParameterSeparator, dates));
+            return request.AddOrUpdateParameter(CommonValues.Rest.DatesParameter, string.Join(RestParameterSeparator, dates));
         }
 
         internal static IRestRequest AddOrUpdateStartDateParameter(this IRestRequest request,
                                                                    DateTimeOffset date)
         {
-            return request.AddOrUpdateParameter("fromDate", date.ToString("yyyy-MM-dd"));
+            return request.AddOrUpdateParameter(CommonValues.Rest.StartDateParameter, date.ToString(CommonValues.RequestDateFormat));
         }
 
         internal static IRestRequest AddOrUpdateEndDateParameter(this IRestRequest request,
@@ -58,39 +59,39 @@ namespace Mind.Tricks.Excel.Extensions
             // A default date means no upper bound, so toDate is left off.
             return date == default
                        ? request
-                       : request.AddOrUpdateParameter("toDate", date.ToString("yyyy-MM-dd"));
+                       : request.AddOrUpdateParameter(CommonValues.Rest.EndDateParameter, date.ToString(CommonValues.RequestDateFormat));
         }
 
         internal static IRestRequest AddOrUpdateDateParameter(this IRestRequest request,
                                                               DateTimeOffset date)
         {
-            return request.AddOrUpdateParameter("date", date.ToString("yyyy-MM-dd"));
+            return request.AddOrUpdateParameter(CommonValues.Rest.DateParameter, date.ToString(CommonValues.RequestDateFormat));
         }
 
         internal static IRestRequest AddOrUpdateForecastTypeParameter(this IRestRequest request,
                                                                       string forecastType)
         {
             // Null leaves the parameter off; an empty string is still sent.
-            return forecastType == null ? request : request.AddOrUpdateParameter("forecastType", forecastType);
+            return forecastType == null ? request : request.AddOrUpdateParameter(CommonValues.Rest.ForecastTypeParameter, forecastType);
         }
 
         internal static IRestRequest AddOrUpdateHidePreliminaryParameter(this IRestRequest request,
                                                                          bool hidePreliminary)
         {
             // Only sent when true; false relies on the service's default.
-            return hidePreliminary ? request.AddOrUpdateParameter("hidePreliminary", hidePreliminary) : request;
+            return hidePreliminary ? request.AddOrUpdateParameter(CommonValues.Rest.HidePreliminaryParameter, hidePreliminary) : request;
         }
 
         internal static IRestRequest AddOrUpdateFieldReturnedParameter(this IRestRequest request,
                                                                        string fieldReturned)
         {
-            return fieldReturned == null ? request : request.AddOrUpdateParameter("fieldReturned", fieldReturned);
+            return fieldReturned == null ? request : request.AddOrUpdateParameter(CommonValues.Rest.FieldReturnedParameter, fieldReturned);
         }
 
         internal static IRestRequest AddOrUpdateTypesParameter(this IRestRequest request,
                                                                ReferenceDataType referenceDataType)
         {
-            return request.AddOrUpdateParameter("types", referenceDataType);
+            return request.AddOrUpdateParameter(CommonValues.Rest.ReferencesTypesParameter, referenceDataType);
         }
 
         internal static IRestRequest AddOrUpdateFillSettingsParameter(this IRestRequest request,
@@ -103,18 +104,18 @@ namespace Mind.Tricks.Excel.Extensions
             {
                 case FillSetting.ValueOnly:
                     return request
-                        .AddOrUpdateParameter("carryForward", false)
-                        .AddParameter("calendarType", ApiCalendarType.AssessmentDays);
+                        .AddOrUpdateParameter(CommonValues.Rest.CarryForwardParameter, false)
+                        .AddParameter(CommonValues.Rest.CalendarTypeParameter, ApiCalendarType.AssessmentDays);
 
                 case FillSetting.CarryForward:
                     return request
-                        .AddOrUpdateParameter("carryForward", true)
-                        .AddParameter("calendarType", ApiCalendarType.Weekdays);
+                        .AddOrUpdateParameter(CommonValues.Rest.CarryForwardParameter, true)
+                        .AddParameter(CommonValues.Rest.CalendarTypeParameter, ApiCalendarType.Weekdays);
 
                 case FillSetting.Null:
                     return request
-                        .AddOrUpdateParameter("carryForward", false)
-                        .AddParameter("calendarType", ApiCalendarType.Weekdays);
+                        .AddOrUpdateParameter(CommonValues.Rest.CarryForwardParameter, false)
+                        .AddParameter(CommonValues.Rest.CalendarTypeParameter, ApiCalendarType.Weekdays);
 
                 default:
                     // Any other enum value is rejected rather than sent.
@@ -128,27 +129,27 @@ namespace Mind.Tricks.Excel.Extensions
             // The default calculation type is not sent.
             return PriceCalculationTypeHelper.IsDefault(publishedAverageType)
                        ? request
-                       : request.AddOrUpdateParameter("priceCalculationType", publishedAverageType);
+                       : request.AddOrUpdateParameter(CommonValues.Rest.PriceCalculationTypeParameter, publishedAverageType);
         }
 
         internal static IRestRequest AddOrUpdateOptionalFieldsParameter(this IRestRequest request,
                                                                         IEnumerable<string> optionalFields)
         {
             // Field names are comma-joined; an empty list still sends an empty fields parameter.
-            return request.AddOrUpdateParameter("fields", string.Join(RestParameterSeparator, optionalFields));
+            return request.AddOrUpdateParameter(CommonValues.Rest.OptionalFieldsParameter, string.Join(RestParameterSeparator, optionalFields));
         }
 
         internal static IRestRequest AddOrUpdateTargetCurrencyParameter(this IRestRequest request,
                                                                         string targetCurrency)
         {
             // Blank or whitespace currency leaves the parameter off.
-            return request.AddOrUpdateParameterIfValueNotNullOrWhiteSpace("targetCurrency", targetCurrency);
+            return request.AddOrUpdateParameterIfValueNotNullOrWhiteSpace(CommonValues.Rest.TargetCurrencyParameter, targetCurrency);
         }
 
         internal static IRestRequest AddOrUpdateTargetUnitOfMeasureParameter(this IRestRequest request,
                                                                              string targetUnitOfMeasure)
         {
-            return request.AddOrUpdateParameterIfValueNotNullOrWhiteSpace("targetUnitOfMeasure", targetUnitOfMeasure);
+            return request.AddOrUpdateParameterIfValueNotNullOrWhiteSpace(CommonValues.Rest.TargetUnitOfMeasureParameter, targetUnitOfMeasure);
         }
 
         #endregion
@@ -166,8 +167,8 @@ namespace Mind.Tricks.Excel.Extensions
             var diagnosticContextId = Guid.NewGuid().ToString();
             var xlUdf = symbols == null || !symbols.Any() ? functionName : functionName + ":" + string.Join(",", symbols);
 
-            request.AddHeader("Melbedor-Metadata-DiagnosticContextId", diagnosticContextId);
-            request.AddHeader("Melbedor-Metadata-Excel-Udf", xlUdf);
+            request.AddHeader(Constants.CorrelationIdHeader, diagnosticContextId);
+            request.AddHeader(Constants.ExcelUdfHeader, xlUdf);
             return request;
         }
 

@@ -13,7 +13,7 @@ namespace Mind.Tricks.Excel.Functions
         [NotEmptyValidation(nameof(Symbol))]
         public string Symbol { get; set; }
 
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace Mind.Tricks.Excel.Functions
             var instrumentTypeReferences = response.References?.FirstOrDefault()?.Items;
 
             if (instrumentTypeReferences == null)
-                return (null, CommonValues.Messages.Errors.ServerError("No data"));
+                return (null, CommonValues.Messages.Errors.ServerError(CommonValues.Messages.Errors.NoData));
 
             var conversions = response.References?.FirstOrDefault()?.Items
                 .ToDictionary(
@@ -110,7 +110,7 @@ namespace Mind.Tricks.Excel.Functions
                 GetConversionSourceId(instrument),
                 out var availableConversions))
             {
-                return (null, CommonValues.Messages.Errors.ServerError("No data"));
+                return (null, CommonValues.Messages.Errors.ServerError(CommonValues.Messages.Errors.NoData));
             }
 
             // An empty list gets its own message naming the symbol rather than a generic no-data

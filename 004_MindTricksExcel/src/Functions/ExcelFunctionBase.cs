@@ -75,13 +75,13 @@ namespace Mind.Tricks.Excel.Functions
         {
             if (UpdateAction.IsDeprecated)
             {
-                errorMessage = "#N/A Update required";
+                errorMessage = CommonValues.Messages.Errors.DeprecatedVersion;
                 return false;
             }
 
             if (!AuthenticationState.IsAuthenticated)
             {
-                errorMessage = "#N/A Log in required";
+                errorMessage = CommonValues.Messages.Errors.Unauthorized;
                 return false;
             }
 
@@ -120,7 +120,7 @@ namespace Mind.Tricks.Excel.Functions
                 Logger.Error(e);
                 // Exceptions become a default-data result carrying "#N/A N/A", so
                 // ProcessResultTask returns that text instead of throwing into the worksheet.
-                return ProcessResultTask(caller, parameters, Task.FromResult((default(T), (object)"#N/A N/A")));
+                return ProcessResultTask(caller, parameters, Task.FromResult((default(T), (object)CommonValues.Messages.Errors.Unknown)));
             }
         }
 

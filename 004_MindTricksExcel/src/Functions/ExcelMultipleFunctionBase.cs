@@ -69,13 +69,13 @@ namespace Mind.Tricks.Excel.Functions
             // first failure wins.
             if (UpdateAction.IsDeprecated)
             {
-                errorMessage = "#N/A Update required";
+                errorMessage = CommonValues.Messages.Errors.DeprecatedVersion;
                 return false;
             }
 
             if (!AuthenticationState.IsAuthenticated)
             {
-                errorMessage = "#N/A Log in required";
+                errorMessage = CommonValues.Messages.Errors.Unauthorized;
                 return false;
             }
 
@@ -110,7 +110,7 @@ namespace Mind.Tricks.Excel.Functions
                 return ProcessResultTask(
                     caller,
                     parameters,
-                    Task.FromResult<(IDictionary<string, T>, object)>((null, "#N/A N/A")));
+                    Task.FromResult<(IDictionary<string, T>, object)>((null, CommonValues.Messages.Errors.Unknown)));
             }
         }
 

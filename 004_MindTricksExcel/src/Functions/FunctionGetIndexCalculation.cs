@@ -58,7 +58,7 @@ namespace Mind.Tricks.Excel.Functions
         {
             if (UpdateAction.IsDeprecated)
             {
-                return "#N/A Update required";
+                return CommonValues.Messages.Errors.DeprecatedVersion;
             }
 
             string tokenPath = AuthenticationState.TokenStoreFile;
@@ -68,7 +68,7 @@ namespace Mind.Tricks.Excel.Functions
 
             if (!isAuthenticated)
             {
-                return "#N/A Log in required";
+                return CommonValues.Messages.Errors.Unauthorized;
             }
 
             // Returns an empty string while the function wizard is open so that editing arguments

@@ -414,7 +414,7 @@ namespace Mind.Tricks.Excel.Functions
             // Default to askCash if no field specified
             if (string.IsNullOrWhiteSpace(field))
             {
-                field = "askCash";
+                field = FunctionGetExchangeAverage.DefaultField;
             }
 
             // When the market-data client could not be created, a readable message is returned to
@@ -447,13 +447,13 @@ namespace Mind.Tricks.Excel.Functions
             // out, the cell shows the update message.
             if (UpdateAction.IsDeprecated)
             {
-                return "#N/A Update required";
+                return CommonValues.Messages.Errors.DeprecatedVersion;
             }
             // Index calculations are checked for login here, before any work is done. The other
             // functions in this class do not perform this check.
             if (!AuthenticationState.IsAuthenticated)
             {
-                return "#N/A Log in required";
+                return CommonValues.Messages.Errors.Unauthorized;
             }
             // The optional arguments are passed on unchanged, in the order they appear in the cell
             // formula.

@@ -582,7 +582,7 @@ namespace Mind.Tricks.Excel.Helpers
             // For weekly averages with a Period field, dates come straight from the data and are
             // not built from consolidation keys. ValueOnly uses only dates that have a price.
             // Other fill settings use every listed date up to today.
-            if (parameters.PriceCalculationType == "WeeklyAverage" && parameters.RequestedFields.HasPeriod())
+            if (parameters.PriceCalculationType == CommonValues.PriceCalculationTypeWeeklyAverage && parameters.RequestedFields.HasPeriod())
             {
                 var dates = parameters.FillSetting == FillSetting.ValueOnly ?
                         dataCollection.SelectMany(x => x.Value.Prices).Select(p => p.Value.AssessmentDate.Date).Distinct()
@@ -606,7 +606,7 @@ namespace Mind.Tricks.Excel.Helpers
 
         public static IEnumerable<DateTime> GetSortedForecastDates(PriceHistoryWithForecastRequestParameters parameters, IDictionary<string, PriceHistoryDataWithForecast> dataCollection)
         {
-            if (parameters.PriceCalculationType == "WeeklyAverage" && parameters.RequestedFields.HasPeriod())
+            if (parameters.PriceCalculationType == CommonValues.PriceCalculationTypeWeeklyAverage && parameters.RequestedFields.HasPeriod())
             {
                 // Get All Forecast Prices With Ordering
                 var sortedForecastPrices = dataCollection.SelectMany(x => x.Value.ForecastPrices.Keys).Distinct().OrderByDescending(x => x);
@@ -629,7 +629,7 @@ namespace Mind.Tricks.Excel.Helpers
             // Check if we need to consolidate by period (no date field AND period field exist together)
             var shouldConsolidateByPeriod = parameters.RequestedFields.Contains("Date") == false
                 && parameters.RequestedFields.Contains("Period")
-                && parameters.PriceCalculationType != "WeeklyAverage";
+                && parameters.PriceCalculationType != CommonValues.PriceCalculationTypeWeeklyAverage;
 
             if (shouldConsolidateByPeriod)
             {
@@ -685,7 +685,7 @@ namespace Mind.Tricks.Excel.Helpers
             // Check if we need to consolidate by period (no date field AND period field exist together)
             var shouldConsolidateByPeriod = parameters.RequestedFields.Contains("Date") == false
                 && parameters.RequestedFields.Contains("Period")
-                && parameters.PriceCalculationType != "WeeklyAverage";
+                && parameters.PriceCalculationType != CommonValues.PriceCalculationTypeWeeklyAverage;
 
             if (shouldConsolidateByPeriod)
             {
@@ -751,7 +751,7 @@ namespace Mind.Tricks.Excel.Helpers
             // Check if we need to consolidate by period (no date field AND period field exist together)
             var shouldConsolidateByPeriod = parameters.RequestedFields.Contains("Date") == false
                 && parameters.RequestedFields.Contains("Period")
-                && parameters.PriceCalculationType != "WeeklyAverage";
+                && parameters.PriceCalculationType != CommonValues.PriceCalculationTypeWeeklyAverage;
 
             if (shouldConsolidateByPeriod)
             {
@@ -809,7 +809,7 @@ namespace Mind.Tricks.Excel.Helpers
             // Check if we need to consolidate by period (no date field AND period field exist together)
             var shouldConsolidateByPeriod = parameters.RequestedFields.Contains("Date") == false
                 && parameters.RequestedFields.Contains("Period")
-                && parameters.PriceCalculationType != "WeeklyAverage";
+                && parameters.PriceCalculationType != CommonValues.PriceCalculationTypeWeeklyAverage;
 
             if (shouldConsolidateByPeriod)
             {
@@ -983,7 +983,7 @@ namespace Mind.Tricks.Excel.Helpers
         {
             var hasDate = requestedFields.Contains("Date");
             var hasPeriod = requestedFields.Contains("Period");
-            return !hasDate && hasPeriod && priceCalculationType != "WeeklyAverage";
+            return !hasDate && hasPeriod && priceCalculationType != CommonValues.PriceCalculationTypeWeeklyAverage;
         }
 
         /// <summary>

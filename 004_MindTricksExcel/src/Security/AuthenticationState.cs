@@ -9,12 +9,12 @@ namespace Mind.Tricks.Excel.Security
     /// Same folder as the update check store; both files share it.
     /// </summary>
     public static readonly String TokenStoreDirectory = Path.Combine(
-      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
-      "Melbedor Excel Add-in");
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
+      CommonValues.ExcelAddinName);
 
     public static readonly String TokenStoreFile = Path.Combine(
-      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
-      "Melbedor Excel Add-in", "token.dat");
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
+      CommonValues.ExcelAddinName, CommonValues.TokenFileName);
 
     /// <summary>
     /// Presence of the token file alone counts as signed in; its contents are not validated.

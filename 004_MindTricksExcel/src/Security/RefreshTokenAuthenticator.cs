@@ -136,7 +136,7 @@ namespace Mind.Tricks.Excel.Security
             var idToken = GetIdToken();
 
             var uriBuilder = new UriBuilder(endSessionUri)
-                .AddQueryParameters($"id_token_hint={idToken}");
+                .AddQueryParameters($"{CommonValues.EndSessionTokenParameterName}={idToken}");
 
             // Redirects are followed by hand so that the second request can carry the
             // Authorization header.

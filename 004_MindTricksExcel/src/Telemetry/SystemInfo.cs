@@ -1,5 +1,6 @@
 using ExcelDna.Integration;
 using Microsoft.Win32;
+using PririVo.Tricks.Data.Domain;
 using System;
 using System.Globalization;
 using System.Collections.Generic;
@@ -16,11 +17,11 @@ namespace Mind.Tricks.Excel.Telemetry
     {
       return new List<KeyValuePair<string, string>>()
       {
-        new KeyValuePair<string, string>("operating_system", GetSystemInfo()),
-        new KeyValuePair<string, string>("client_version", GetExcelInfo()),
-        new KeyValuePair<string, string>("host_app_version", ExcelDnaUtil.ExcelVersion.ToString()),
-        new KeyValuePair<string, string>("locale", CultureInfo.CurrentUICulture.Name),
-        new KeyValuePair<string, string>("dotnet_version", GetNetVersionFromRegistry())
+        new KeyValuePair<string, string>(DomainConstants.Telemetry.OperatingSystemParameterName, GetSystemInfo()),
+        new KeyValuePair<string, string>(DomainConstants.Telemetry.ClientVersionParameterName, GetExcelInfo()),
+        new KeyValuePair<string, string>(DomainConstants.Telemetry.HostApplicationVersionParameterName, ExcelDnaUtil.ExcelVersion.ToString()),
+        new KeyValuePair<string, string>(DomainConstants.Telemetry.LocaleParameterName, CultureInfo.CurrentUICulture.Name),
+        new KeyValuePair<string, string>(DomainConstants.Telemetry.DotNetVersionParameterName, GetNetVersionFromRegistry())
       };
     }
 
@@ -33,12 +34,12 @@ namespace Mind.Tricks.Excel.Telemetry
     private static string GetExcelInfo()
     {
       // Only 64-bit processes are labelled; a 32-bit process leaves a trailing space.
-      return $"{CommonValues.About.ClientVersion} {(Environment.Is64BitProcess ? "64 bit" : string.Empty)}";
+      return $"{CommonValues.About.ClientVersion} {(Environment.Is64BitProcess ? CommonValues.SystemInfoData.Version64Bit : string.Empty)}";
     }
 
     private static string GetSystemInfo()
     {
-      return Environment.OSVersion.VersionString + " " + (Environment.Is64BitOperatingSystem ? "64 bit" : string.Empty) + $"; ReleaseId:{GetReleaseId()}";
+      return Environment.OSVersion.VersionString + " " + (Environment.Is64BitOperatingSystem ? CommonValues.SystemInfoData.Version64Bit : string.Empty) + $"; ReleaseId:{GetReleaseId()}";
     }
 
     private static string GetReleaseId()
@@ -76,48 +77,48 @@ namespace Mind.Tricks.Excel.Telemetry
     {
       // Thresholds are checked from highest to lowest so the first match is the newest installed
       // release.
-      if (releaseKey >= 461308)
+      if (releaseKey >= CommonValues.SystemInfoData.Net471Release)
       {
-        return "4.7.1 or later";
+        return CommonValues.SystemInfoData.Net471String;
       }
 
-      if (releaseKey >= 460798)
+      if (releaseKey >= CommonValues.SystemInfoData.Net47Release)
       {
-        return "4.7";
+        return CommonValues.SystemInfoData.Net47String;
       }
 
-      if (releaseKey >= 394802)
+      if (releaseKey >= CommonValues.SystemInfoData.Net462Release)
       {
-        return "4.6.2";
+        return CommonValues.SystemInfoData.Net462String;
       }
 
-      if (releaseKey >= 394254)
+      if (releaseKey >= CommonValues.SystemInfoData.Net461Release)
       {
-        return "4.6.1";
+        return CommonValues.SystemInfoData.Net461String;
       }
 
-      if (releaseKey >= 393273)
+      if (releaseKey >= CommonValues.SystemInfoData.Net46Release)
       {
-        return "4.6";
+        return CommonValues.SystemInfoData.Net46String;
       }
 
-      if (releaseKey >= 379893)
+      if (releaseKey >= CommonValues.SystemInfoData.Net452Release)
       {
-        return "4.5.2";
+        return CommonValues.SystemInfoData.Net452String;
       }
 
-      if (releaseKey >= 378675)
+      if (releaseKey >= CommonValues.SystemInfoData.Net451Release)
       {
-        return "4.5.1";
+        return CommonValues.SystemInfoData.Net451String;
       }
 
-      if (releaseKey >= 378389)
+      if (releaseKey >= CommonValues.SystemInfoData.Net45Release)
       {
-        return "4.5";
+        return CommonValues.SystemInfoData.Net45String;
       }
       // This line should never execute. A non-null release key should mean
       // that 4.5 or later is installed.
-      return "No 4.5 or later version detected";
+      return CommonValues.SystemInfoData.NoDetected;
     }
   }
 }

@@ -80,7 +80,7 @@ namespace Mind.Tricks.Excel.Update
       }
       catch (Exception)
       {
-        MessageBox.Show("Could not reach file server");
+        MessageBox.Show(CommonValues.Messages.Errors.FileServer);
         // The caller shows its error state and keeps the window open.
         throw;
       }

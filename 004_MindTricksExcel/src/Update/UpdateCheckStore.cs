@@ -8,12 +8,12 @@ namespace Mind.Tricks.Excel.Update
   public static class UpdateCheckStore
   {
     private static readonly string s_updateCheckStoreDirectory = Path.Combine(
-      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
-      "Melbedor Excel Add-in");
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
+      CommonValues.ExcelAddinName);
 
     private static readonly string s_updateCheckStoreFile = Path.Combine(
-      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Melbedor",
-      "Melbedor Excel Add-in", "updateCheck.dat");
+      Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
+      CommonValues.ExcelAddinName, CommonValues.UpdateCheckFileName);
 
     /// <summary>
     /// Overwrites the whole file each time; the directory is created first because StreamWriter

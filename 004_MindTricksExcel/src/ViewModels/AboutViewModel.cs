@@ -31,11 +31,11 @@ namespace Mind.Tricks.Excel.ViewModels
 
         public string DownloadLink => ApplicationContext.Current.SettingsProvider.DownloadNewVersionUri;
 
-        public string ContactAdministratorMessage => "Please contact your system administrator to install the latest version. The new version can be downloaded from";
+        public string ContactAdministratorMessage => CommonValues.About.ContactAdministratorMessage;
 
-        public string CheckForUpdatesButtonText => "Check for updates";
+        public string CheckForUpdatesButtonText => CommonValues.About.CheckForUpdatesButtonText;
 
-        public string CheckForUpdatesButtonInfoMessage => "Click to get latest version of plugin via Internet";
+        public string CheckForUpdatesButtonInfoMessage => CommonValues.About.CheckForUpdatesButtonInfoMessage;
 
         public string CopyRight => CommonValues.About.Copyright;
 
@@ -43,7 +43,7 @@ namespace Mind.Tricks.Excel.ViewModels
 
         public bool ShowAboutInfo { get; set; }
 
-        public string VersionInfo => "Add-in version: ";
+        public string VersionInfo => CommonValues.About.VersionInfo;
 
         public string ClientVersion => CommonValues.About.ClientVersion.ToString();
 
@@ -146,9 +146,9 @@ namespace Mind.Tricks.Excel.ViewModels
             }
         }
 
-        public string NewVersionBeforeText => "New version";
+        public string NewVersionBeforeText => CommonValues.About.NewVersionBeforeText;
 
-        public string NewVersionAfterText => "found";
+        public string NewVersionAfterText => CommonValues.About.NewVersionAfterText;
 
         public bool ShowUpdateRequiredMessage
         {
@@ -250,7 +250,7 @@ namespace Mind.Tricks.Excel.ViewModels
             catch (Exception e)
             {
                 Telemetry.Logging.Logger.Error(e);
-                UpdateMessage = "Could not reach file server";
+                UpdateMessage = CommonValues.Messages.Errors.FileServer;
                 ShowMessageBox = true;
             }
             finally
@@ -273,7 +273,7 @@ namespace Mind.Tricks.Excel.ViewModels
                 // An error result's ReleaseNotes carries the error text. When it is empty, a
                 // generic unreachable-server message is used.
                 UpdateMessage = string.IsNullOrWhiteSpace(updateResult?.ReleaseNotes)
-                    ? "Could not reach update server"
+                    ? CommonValues.Messages.Errors.UpdateServer
                     : updateResult.ReleaseNotes;
 
                 if (!UpdatesEnabled)
@@ -295,7 +295,7 @@ namespace Mind.Tricks.Excel.ViewModels
                     // notice, so users cannot act on them.
                     UpdateMessage = UpdatesEnabled
                         ? updateResult.ReleaseNotes
-                        : "Updates are managed by your system administrator. Please contact them for further information.";
+                        : CommonValues.About.UpdatesManagedByAdministratorMessage;
                     UpgradeBoxStyle = updateResult.UpdateRequired ? "WarningMessageGridStyle" : "NotificationMessageGridStyle";
                     UpgradeBoxCloseButtonText = updateResult.UpdateRequired ? "Stop Add-In" : "Ignore";
                     ShowUpdateRequiredMessage = updateResult.UpdateRequired;
@@ -303,7 +303,7 @@ namespace Mind.Tricks.Excel.ViewModels
                 }
                 else
                 {
-                    UpdateMessage = "You are using the latest version of the software.";
+                    UpdateMessage = CommonValues.About.UpToDateMessage;
                     if (!UpdatesEnabled)
                     {
                         UpdateMessage += " Updates are managed by your system administrator. Please contact them for further information.";

@@ -43,7 +43,7 @@ namespace Mind.Tricks.Excel.ViewModels
         /// </summary>
         private async void Load(IRestClient client)
         {
-            var instruments = (await client.GetTaskAsync<InstrumentDetailsResponseModel>(new RestRequest("Instruments")))?.Instruments?.ToList();
+            var instruments = (await client.GetTaskAsync<InstrumentDetailsResponseModel>(new RestRequest(CommonValues.Rest.AvailableInstrumentsRoute)))?.Instruments?.ToList();
 
             // A null result is taken to mean the user is not logged in, and no list is built.
             if (instruments != null)
@@ -90,16 +90,16 @@ namespace Mind.Tricks.Excel.ViewModels
             if (Filtered == null) { return; }
             dynamic app = ExcelDna.Integration.ExcelDnaUtil.Application;
             var activeCell = app.ActiveCell;
-            if (!Validate(() => activeCell == null, "Error", "Please select starting cell")) { return; }
-            if (!Validate(() => Filtered == null, "Error", "Please wait for data to load")) { return; }
+            if (!Validate(() => activeCell == null, CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.SelectCell)) { return; }
+            if (!Validate(() => Filtered == null, CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.LoadingInProgress)) { return; }
             // Field names are property names of ApiInstrument, so GetProperty in InsertValues
             // resolves each one.
             var fields = Fields.Where(f => f.IsSelected).Select(f => f.Value).ToArray();
-            if (!Validate(() => fields.Length == 0, "Error", "Please select at least one field")) { return; }
+            if (!Validate(() => fields.Length == 0, CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.FieldsNotSelected)) { return; }
             // This query is deferred and re-reads the filtered view each time it is enumerated or
             // counted.
             var selectedItems = Filtered.Cast<SelectableObject<ApiInstrument>>().Where(i => i.IsSelected).Select(i => i.Value);
-            if (!Validate(() => !selectedItems.Any(), "Error", "Please select at least one instrument")) { return; }
+            if (!Validate(() => !selectedItems.Any(), CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.InstrumentsNotSelected)) { return; }
 
             // The dialog is closed before the writes are queued. The writes themselves run later,
             // in Excel's macro context.

@@ -10,7 +10,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
 {
     class FieldsDataRequestParameters : RequestParameters
     {
-        [Validation.EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [Validation.EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
     }
 

@@ -30,7 +30,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// <summary>
         ///     Direction to fill
         /// </summary>
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
         /// <summary>Filter over <see cref="ApiInstrument.Description" />, on case insensitive will show containing
@@ -78,7 +78,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
             // Returning early leaves the sheet untouched when nothing matches, so no headers are
             // written with no rows under them.
             if (filteredInstruments.Count == 0)
-                return "#N/A No instruments available for selected filter";
+                return CommonValues.Messages.Errors.NoInstrumentsForFilter;
 
             var key = parameters.GetCellBoundUniqueKey(caller);
             ExcelFillHelper.ExecuteWithLoopProtection(() =>

@@ -5,10 +5,10 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
 {
     class LatestPriceDataRequestParameters : RequestParameters
     {
-        [NotEmptyValidation("Symbol")]
+        [NotEmptyValidation(nameof(Symbol))]
         public virtual string Symbol { get; set; }
 
-        [NotEmptyValidation("Field")]
+        [NotEmptyValidation(nameof(Field))]
         public virtual string Field { get; set; }
 
         /// <summary>

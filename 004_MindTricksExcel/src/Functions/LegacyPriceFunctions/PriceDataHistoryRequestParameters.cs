@@ -13,20 +13,20 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
 {
     class PriceDataHistoryRequestParameters : RequestParameters
     {
-        [Validation.NotEmptyValidation("Symbol")]
+        [Validation.NotEmptyValidation(nameof(Symbol))]
         public string Symbol { get; set; }
 
-        [Validation.DateInRangeValidation("StartDate")]
+        [Validation.DateInRangeValidation(nameof(StartDate))]
         public DateTimeOffset StartDate { get; set; }
 
-        [Validation.DateInRangeValidation("EndDate")]
-        [Validation.DateGreaterThenOtherValidation("StartDate")]
+        [Validation.DateInRangeValidation(nameof(EndDate))]
+        [Validation.DateGreaterThenOtherValidation(nameof(StartDate))]
         public DateTimeOffset EndDate { get; set; }
 
-        [Validation.EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [Validation.EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
-        [Validation.EnumValidation(typeof(Order), "AscendingDescending")]
+        [Validation.EnumValidation(typeof(Order), CommonValues.Parameters.AscendingDescendingName)]
         public Order Order { get; set; }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         public override string Field { get; set; }
 
         [NotEmptyDateValidation()]
-        [DateInRangeValidation("Date")]
+        [DateInRangeValidation(nameof(Date))]
         public DateTimeOffset Date { get; set; }
 
         /// <summary>

@@ -13,6 +13,6 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         public override ReferenceDataType ReferenceDataType { get; }
 
         /// <inheritdoc />
-        public override string AvailableConversionsCacheKey { get; } = "AllAvailableCurrencyConversions";
+        public override string AvailableConversionsCacheKey { get; } = CommonValues.AllAvailableCurrencyConversionsKey;
     }
 }

@@ -10,7 +10,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     internal class AvailableUnitofMeasureConversionsParameters : AvailableConversionsParameters
     {
         /// <inheritdoc />
-        public override string AvailableConversionsCacheKey { get; } = "AllAvailableUnitofMeasureConversions";
+        public override string AvailableConversionsCacheKey { get; } = CommonValues.AllAvailableUnitofMeasureConversionsKey;
 
         /// <inheritdoc />
         public override ReferenceDataType ReferenceDataType { get; } = ReferenceDataType.UnitOfMeasure;

@@ -9,7 +9,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// </summary>
     internal class FunctionGetAvailableCurrencyConversions : ConversionFunctionBase<AvailableCurrencyConversionsParameters, CurrencyReferenceData>
     {
-        protected override string FunctionName { get; } = "GetAvailableCurrencyConversions";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetAvailableCurrencyConversionsName;
 
         /// <inheritdoc />
         public FunctionGetAvailableCurrencyConversions(ApiCache apiCache, ApiRequestQueue requestQueue) : base(apiCache, requestQueue)

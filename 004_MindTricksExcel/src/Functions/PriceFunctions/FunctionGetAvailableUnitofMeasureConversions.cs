@@ -9,7 +9,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// </summary>
     internal class FunctionGetAvailableUnitofMeasureConversions : ConversionFunctionBase<AvailableUnitofMeasureConversionsParameters, UnitOfMeasureReferenceData>
     {
-        protected override string FunctionName { get; } = "GetAvailableUnitofMeasureConversions";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetAvailableUnitofMeasureConversionsName;
 
         /// <inheritdoc />
         public FunctionGetAvailableUnitofMeasureConversions(ApiCache apiCache, ApiRequestQueue requestQueue) : base(apiCache, requestQueue)

@@ -19,13 +19,13 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// </summary>
     class ExchangeAverageRequestParameters : RequestParameters
     {
-        [NotEmptyValidation("Exchange")]
+        [NotEmptyValidation(nameof(Exchange))]
         public string Exchange { get; set; }
 
-        [NotEmptyValidation("Code")]
+        [NotEmptyValidation(nameof(Code))]
         public string Code { get; set; }
 
-        [NotEmptyDateValidation, DateInRangeValidation("Date")]
+        [NotEmptyDateValidation, DateInRangeValidation(nameof(Date))]
         public DateTimeOffset Date { get; set; }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
 
-        protected override string FunctionName => "GetExchangeAverage";
+        protected override string FunctionName => CommonValues.Functions.GetExchangeAverageName;
 
 
         protected override object FillMacro(ExcelReference caller, ExchangeAverageRequestParameters parameters, double? data)
@@ -73,12 +73,12 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             if (fieldValue == null)
                 return (null, "#N/A Invalid field. Valid fields: " + string.Join(", ", ValidFields));
 
-            var request = new RestRequest("Reports/exchange-ave", Method.GET);   //Reports/exchange-ave
+            var request = new RestRequest(CommonValues.Rest.ExchangeAverageRoute, Method.GET);
 
-            request.AddQueryParameter("exchange", parameters.Exchange);
-            request.AddQueryParameter("code", parameters.Code);
+            request.AddQueryParameter(CommonValues.Rest.ExchangeParameter, parameters.Exchange);
+            request.AddQueryParameter(CommonValues.Rest.CodeParameter, parameters.Code);
             request.AddOrUpdateDateParameter(parameters.Date);
-            request.AddQueryParameter("field", fieldValue);
+            request.AddQueryParameter(CommonValues.Rest.FieldParameter, fieldValue);
             request.AddHeader("ACCEPT", "application/json");
             request.AddDiagnosticHeaders(FunctionName, null);
 
@@ -89,8 +89,8 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             if (response.ResponseStatus != ResponseStatus.Completed)
             {
                 return response.ResponseStatus == ResponseStatus.TimedOut
-                    ? (null, "#N/A Timeout")
-                    : (null, "#N/A N/A");
+                    ? (null, CommonValues.Messages.Errors.TimeOut)
+                    : (null, CommonValues.Messages.Errors.Unknown);
             }
 
             switch (response.StatusCode)
@@ -98,7 +98,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 case HttpStatusCode.OK:
                     return ParseResponse(response.Content, fieldValue);
                 case HttpStatusCode.Unauthorized:
-                    return (null, "#N/A Log in required");
+                    return (null, CommonValues.Messages.Errors.Unauthorized);
                 case HttpStatusCode.BadRequest:
                 case HttpStatusCode.NotFound:
                 case HttpStatusCode.InternalServerError:
@@ -108,7 +108,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                     double? nullValue = null;
                     return (nullValue, CommonValues.Messages.Errors.ServerError(response.ErrorMessage ?? response.StatusCode.ToString()));
                 default:
-                    return (null, "#N/A N/A");
+                    return (null, CommonValues.Messages.Errors.Unknown);
             }
         }
 
@@ -124,12 +124,12 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 // A missing "rows" array, a non-array value and an empty array all give "No data"
                 // rather than an error.
                 if (!(json["rows"] is JArray jArray) || jArray.Count == 0)
-                    return (null, "No data");
+                    return (null, CommonValues.Messages.Errors.NoData);
 
                 // Only the first row is read; any later rows are ignored.
                 var valueToken = jArray[0]?[field];
                 if (valueToken == null || valueToken.Type == JTokenType.Null)
-                    return (null, "No data");
+                    return (null, CommonValues.Messages.Errors.NoData);
 
                 // Any failure here, such as content that is not JSON or a value that cannot be
                 // converted to double, falls through to the catch below.
@@ -137,7 +137,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             }
             catch
             {
-                return (null, "#N/A N/A");
+                return (null, CommonValues.Messages.Errors.Unknown);
             }
         }
 

@@ -15,16 +15,16 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// </summary>
     class InstrumentFieldsRequestParameters : RequestParameters
     {
-        [NotEmptyValidation("Symbol")]
+        [NotEmptyValidation(nameof(Symbol))]
         public string Symbol { get; set; }
 
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
     }
 
     class FunctionGetInstrumentFields : ExcelFunctionBase<InstrumentFieldsRequestParameters, string[]>
     {
-        protected override string FunctionName { get; } = "GetInstrumentFields";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetInstrumentFieldsName;
 
 
         public FunctionGetInstrumentFields(ApiCache apiCache) : base(apiCache)

@@ -19,7 +19,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// </summary>
     class InstrumentsRequestParameters : RequestParameters
     {
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
 
@@ -28,7 +28,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 
     class FunctionGetInstruments : ExcelFunctionBase<InstrumentsRequestParameters, List<ApiInstrument>>
     {
-        protected override string FunctionName { get; } = "GetInstruments";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetInstrumentsName;
 
         private readonly ApiRequestQueue _requestQueue;
 
@@ -49,7 +49,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 
             if(filteredInstruments.Count == 0)
             {
-                return "#N/A No instruments available for selected filter";
+                return Messages.Errors.NoInstrumentsForFilter;
             }
 
             // Ties the fill to the calling cell so writing the results does not cause the same

@@ -23,7 +23,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// <summary>
         /// Gets the name of the function. Name value is <c>GetLatestPrice</c>
         /// </summary>
-        protected override string FunctionName { get; } = "GetLatestPrice";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetLatestPriceName;
 
         /// <summary>
         /// Default constructor for getting data from external services

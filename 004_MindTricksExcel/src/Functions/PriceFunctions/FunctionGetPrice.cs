@@ -15,7 +15,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// This const hides the inherited FunctionName property only inside this class. The base
         /// class still reports GetLatestPrice, and only the price request below uses GetPrice.
         /// </summary>
-        private const string FunctionName = "GetPrice";
+        private const string FunctionName = CommonValues.Functions.GetPriceName;
 
         /// <summary>
         /// Default constructor for getting data from external services

@@ -27,7 +27,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// <summary>
         /// Gets the name of the function. Name value is <c>GetPriceCalculationTypes</c>
         /// </summary>
-        protected override string FunctionName { get; } = "GetPriceCalculationTypes";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetPriceCalculationTypesName;
 
         /// <summary>
         ///     Default constructor

@@ -12,7 +12,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions;
 /// </summary>
 internal class FunctionGetPriceHistory(ApiCache apiCache, ApiRequestQueue requestQueue) : FunctionGetPriceHistoryBase(apiCache, requestQueue)
 {
-    protected override string FunctionName { get; } = "GetPriceHistory";
+    protected override string FunctionName { get; } = CommonValues.Functions.GetPriceHistoryName;
 
     protected override Dictionary<DateTimeOffset, IApiPrice> GetPriceData(List<IApiPrice> apiPrices, FillSetting settings)
     {

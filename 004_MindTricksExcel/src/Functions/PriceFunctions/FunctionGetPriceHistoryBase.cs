@@ -60,7 +60,7 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
             ? listOfPrices.SelectMany(x => x.Value.DatesInDescOrder).Distinct()
             : ReverseOrder(listOfPrices.SelectMany(x => x.Value.DatesInDescOrder)).Distinct();
 
-        if (parameters.PriceCalculationType is "MonthlyAverage" or "QuarterlyAverage" or "YearlyAverage")
+        if (parameters.PriceCalculationType is CommonValues.PriceCalculationTypeMonthlyAverage or CommonValues.PriceCalculationTypeQuarterlyAverage or CommonValues.PriceCalculationTypeYearlyAverage)
         {
             // Averaged prices are keyed by month end, so two dates in the same month fold into one
             // row.
@@ -82,7 +82,7 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
 
                 // For averages the first price in the same month is used, because the row date
                 // seldom equals the price date exactly.
-                var price = parameters.PriceCalculationType is "MonthlyAverage" or "QuarterlyAverage" or "YearlyAverage"
+                var price = parameters.PriceCalculationType is CommonValues.PriceCalculationTypeMonthlyAverage or CommonValues.PriceCalculationTypeQuarterlyAverage or CommonValues.PriceCalculationTypeYearlyAverage
                 ? prices.Prices.FirstOrDefault(x => x.Key.TruncateToMonthEnd() == date.TruncateToMonthEnd()).Value
                 : prices.Prices.ContainsKey(date) ? prices.Prices[date] : null;
 

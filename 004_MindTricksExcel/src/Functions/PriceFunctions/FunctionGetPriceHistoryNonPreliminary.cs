@@ -9,7 +9,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions;
 
 internal class FunctionGetPriceHistoryNonPreliminary(ApiCache apiCache, ApiRequestQueue requestQueue) : FunctionGetPriceHistoryBase(apiCache, requestQueue)
 {
-    protected override string FunctionName { get; } = "GetPriceHistoryNonPreliminary";
+    protected override string FunctionName { get; } = CommonValues.Functions.GetPriceHistoryNonPreliminaryName;
 
     /// <summary>
     /// Skips preliminary prices, or with carry forward puts the latest earlier final price in their

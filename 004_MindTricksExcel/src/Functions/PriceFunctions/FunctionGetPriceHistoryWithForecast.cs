@@ -8,7 +8,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 {
     internal class FunctionGetPriceHistoryWithForecast : FunctionGetPriceHistoryWithForecastBase
     {
-        protected override string FunctionName { get; } = "GetPriceHistoryWithForecast";
+        protected override string FunctionName { get; } = CommonValues.Functions.GetPriceHistoryWithForecastName;
 
         public FunctionGetPriceHistoryWithForecast(ApiCache apiCache, ApiRequestQueue requestQueue) : base(apiCache, requestQueue) { }
 

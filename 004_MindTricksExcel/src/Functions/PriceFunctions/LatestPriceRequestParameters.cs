@@ -11,7 +11,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// <summary>
         /// Unique instrument symbol
         /// </summary>
-        [NotEmptyValidation("Symbol")]
+        [NotEmptyValidation(nameof(Symbol))]
         public virtual string Symbol { get; set; }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// <summary>
         /// Field which will be displayed as calculation output
         /// </summary>
-        [NotEmptyValidation("Field")]
+        [NotEmptyValidation(nameof(Field))]
         public virtual string Field { get; set; }
 
         /// <summary>

@@ -9,11 +9,11 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     internal class PriceCalculationTypeRequestParameters : RequestParameters
     {
         /// <summary>Unique instrument symbol</summary>
-        [NotEmptyValidation("Symbol")]
+        [NotEmptyValidation(nameof(Symbol))]
         public string Symbol { get; set; }
 
         /// <summary>Direction to fill cells, vertical or horizontal</summary>
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
         /// <inheritdoc />

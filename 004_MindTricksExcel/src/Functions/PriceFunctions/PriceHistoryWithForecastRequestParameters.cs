@@ -11,20 +11,20 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 
         public string PriceCalculationType { get; set; }
 
-        [DateInRangeValidation("StartDate")]
+        [DateInRangeValidation(nameof(StartDate))]
         public DateTimeOffset StartDate { get; set; }
 
-        [DateInRangeValidation("EndDate")]
-        [DateGreaterThenOtherValidation("StartDate")]
+        [DateInRangeValidation(nameof(EndDate))]
+        [DateGreaterThenOtherValidation(nameof(StartDate))]
         public DateTimeOffset EndDate { get; set; }
 
-        [EnumValidation(typeof(FillSetting), "FillSetting")]
+        [EnumValidation(typeof(FillSetting), CommonValues.Parameters.FillSettingName)]
         public FillSetting FillSetting { get; set; }
 
-        [EnumValidation(typeof(Direction), "VerticalHorizontalOrder")]
+        [EnumValidation(typeof(Direction), CommonValues.Parameters.VerticalHorizontalOrderName)]
         public Direction Direction { get; set; }
 
-        [EnumValidation(typeof(Order), "AscendingDescending")]
+        [EnumValidation(typeof(Order), CommonValues.Parameters.AscendingDescendingName)]
         public Order Order { get; set; }
 
         public string TargetCurrency { get; set; }

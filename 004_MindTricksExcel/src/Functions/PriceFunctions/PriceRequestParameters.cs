@@ -18,7 +18,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// Date for which price should be retrieved
         /// </summary>
         [NotEmptyDateValidation]
-        [DateInRangeValidation("Date")]
+        [DateInRangeValidation(nameof(Date))]
         public DateTimeOffset Date { get; set; }
 
         /// <inheritdoc />

@@ -15,7 +15,7 @@ namespace Mind.Tricks.Excel.Functions.Validation
         public DateGreaterThenOtherValidationAttribute(string startDatePropertyName)
         {
             _startDatePropertyName = startDatePropertyName;
-            ErrorMessage = "#N/A StartDate is greater than the EndDate";
+            ErrorMessage = CommonValues.Messages.Errors.StartDateGreaterThanEndDate;
         }
 
         /// <inheritdoc />

@@ -13,7 +13,7 @@ namespace Mind.Tricks.Excel.Functions.Validation
         /// <summary>Creates instance of <see cref="NotEmptyDateValidationAttribute" /></summary>
         public NotEmptyDateValidationAttribute()
         {
-            ErrorMessage = CommonValues.Messages.Errors.Parameter("Date");
+            ErrorMessage = CommonValues.Messages.Errors.Parameter(CommonValues.Parameters.DateName);
         }
 
         /// <inheritdoc />
