@@ -136,11 +136,11 @@ namespace Mind.Tricks.Excel.Functions
             }
         }
 
-        [ExcelFunction(Name = "GetPriceCalculationTypes", Category = "Melbedor", Description = "Returns price calculation types for the specified symbol.",
+        [ExcelFunction(Name = CommonValues.Functions.GetPriceCalculationTypesName, Category = CommonValues.ExcelCategory, Description = CommonValues.Functions.GetPriceCalculationTypesDescription,
             HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetPriceCalculationTypes(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default types are listed horizontally. Input \"H\" for horizontal order or \"V\" for vertical order")] string directionString)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionCalculationTypes)] string directionString)
         {
             // An empty or unrecognised direction falls back to Horizontal for this function.
             var parameters = new PriceCalculationTypeRequestParameters()
@@ -156,12 +156,12 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns all available fields for a given symbol and price calculation type.", Category = "Melbedor",
-            Name = "GetInstrumentFields", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetInstrumentFieldsDescription, Category = CommonValues.ExcelCategory,
+            Name = CommonValues.Functions.GetInstrumentFieldsName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetInstrumentFields(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "By default, the function returns the instrument fields for the actual price. To change it, specify the price calculation type that you are looking for. GetPriceCalculationTypes function will return a list of available types.")] string priceCalculationType,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default fields are listed horizontally. Input \"H\" for horizontal order or \"V\" for vertical order")] string direction)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetInstrumentFields)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionFields)] string direction)
         {
             var parameters = new InstrumentFieldsRequestParameters()
             {
@@ -174,11 +174,11 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns all Symbols and corresponding reference data that the user is authorised to access.", Category = "Melbedor",
-            Name = "GetInstruments", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetInstrumentsDescription, Category = CommonValues.ExcelCategory,
+            Name = CommonValues.Functions.GetInstrumentsName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetInstruments(
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default symbols are listed vertically. Input \"H\" for horizontal order or \"V\" for vertical order")] string directionString,
-            [ExcelArgument(Name = "Filter", Description = "If the parameter is filled in, the function filters the “Description” column based on ‘contains’ logic. If the parameter is left blank, the function returns all available symbols and reference data.")] string filter = "")
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionInstruments)] string directionString,
+            [ExcelArgument(Name = CommonValues.Parameters.FilterName, Description = CommonValues.Parameters.FilterDescription)] string filter = "")
         {
             // Symbols default to a vertical listing, unlike the other list functions, which
             // default to horizontal. A blank filter returns every symbol.
@@ -193,14 +193,14 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns the latest price data for the specified Symbol, Field, Price Calculation Type. Will convert prices to specified currency and/or unit of measure if these parameters are entered.",
-            Category = "Melbedor", Name = "GetLatestPrice", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetLatestPriceDescription,
+            Category = CommonValues.ExcelCategory, Name = CommonValues.Functions.GetLatestPriceName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetLatestPrice(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "Returns the latest price data for the specified Symbol, Field and Price Calculation Type. Use the GetPriceCalculationTypes function to return a list of available types to return average or actual prices.")] string priceCalculationType,
-            [ExcelArgument(Name = "Field", Description = "The price field e.g. Low, High. Use the GetInstrumentFields function to return all available fields for the specified symbol.")] string field,
-            [ExcelArgument(Name = "TargetCurrency", Description = "By default, the function returns the assessed currency. To convert it into a different currency, specify the 3 letter ISO currency code that you are looking for.")] string targetCurrency,
-            [ExcelArgument(Name = "TargetUnitOfMeasure", Description = "By default, the function returns the assessed unit of measure. To convert it into a different unit of measure, specify the unit of measure that you are looking for.")] string targetUnitOfMeasure)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetLatestPrice)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldName, Description = CommonValues.Parameters.FieldDescription)] string field,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetCurrencyName, Description = CommonValues.Parameters.TargetCurrencyDescription)] string targetCurrency,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetUnitOfMeasureName, Description = CommonValues.Parameters.TargetUnitOfMeasureDescription)] string targetUnitOfMeasure)
         {
             var parameters = new LatestPriceRequestParameters()
             {
@@ -216,15 +216,15 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns the latest price data for the specified Symbol, Field, Price Calculation Type and Date. Will convert prices to specified currency and/or unit of measure if these parameters are entered.",
-            Category = "Melbedor", Name = "GetPrice", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetPriceDescription,
+            Category = CommonValues.ExcelCategory, Name = CommonValues.Functions.GetPriceName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetPrice(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "Returns the price data for the specified Symbol, Field, Date and Price Calculation Type. Use the GetPriceCalculationTypes function to return a list of available types to return average or actual prices.")] string priceCalculationType,
-            [ExcelArgument(Name = "Field", Description = "The price field e.g. Low, High. Use the GetInstrumentFields function to return all available fields for the specified symbol.")] string field,
-            [ExcelArgument(Name = "Date", Description = "Date for the price")] DateTime date,
-            [ExcelArgument(Name = "TargetCurrency", Description = "By default, the function returns the assessed currency. To convert it into a different currency, specify the 3 letter ISO currency code that you are looking for.")] string targetCurrency,
-            [ExcelArgument(Name = "TargetUnitOfMeasure", Description = "By default, the function returns the assessed unit of measure. To convert it into a different unit of measure, specify the unit of measure that you are looking for.")] string targetUnitOfMeasure)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetPrice)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldName, Description = CommonValues.Parameters.FieldDescription)] string field,
+            [ExcelArgument(Name = CommonValues.Parameters.DateName, Description = CommonValues.Parameters.DateDescription)] DateTime date,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetCurrencyName, Description = CommonValues.Parameters.TargetCurrencyDescription)] string targetCurrency,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetUnitOfMeasureName, Description = CommonValues.Parameters.TargetUnitOfMeasureDescription)] string targetUnitOfMeasure)
         {
             var parameters = new PriceRequestParameters()
             {
@@ -241,19 +241,19 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns price data history for the selected Symbol. Will convert price data history to specified currency and/or unit of measure if these parameters are entered.",
-            Category = "Melbedor", Name = "GetPriceHistory", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetPriceHistoryDescription,
+            Category = CommonValues.ExcelCategory, Name = CommonValues.Functions.GetPriceHistoryName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetPriceHistory(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentsSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "Returns price history data for the specified Symbol, Field, Date(s) and Price Calculation Type. The GetPriceCalculationTypes function will return a list of available types to return average or actual prices.")] string priceCalculationType,
-            [ExcelArgument(Name = "StartDate", Description = "By default, the prices are displayed from first available date. To change, input here the start of the historical price period")] DateTime startDate,
-            [ExcelArgument(Name = "EndDate", Description = "By default the prices are displayed up to today. To change, input here the end of the historical price period")] DateTime endDate,
-            [ExcelArgument(Name = "FillSetting", Description = "Determines how the function fills the gaps between the data points. Choose from the following values: ValueOnly (default), CarryForward, Null")] string fillSetting,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default dates are listed vertically. Input \"H\" for horizontal order or \"V\" for vertical order")] string direction,
-            [ExcelArgument(Name = "AscendingDescending", Description = "By default prices are listed in descending chronological order. To change, input D for descending or A for ascending")] string ordering,
-            [ExcelArgument(Name = "TargetCurrency", Description = "By default, the function returns the assessed currency. To convert it into a different currency, specify the 3 letter ISO currency code that you are looking for.")] string targetCurrency,
-            [ExcelArgument(Name = "TargetUnitOfMeasure", Description = "By default, the function returns the assessed unit of measure. To convert it into a different unit of measure, specify the unit of measure that you are looking for.")] string targetUnitOfMeasure,
-            [ExcelArgument(Name = "Field ", Description = "By default the function displays all available fields. To change, input the required field names. (E.g. Field1 = Low, Field2 = High, Field 3= Currency)")] params string[] fields)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentsSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetPriceHistory)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.StartDateName, Description = CommonValues.Parameters.StartDateDescription)] DateTime startDate,
+            [ExcelArgument(Name = CommonValues.Parameters.EndDateName, Description = CommonValues.Parameters.EndDateDescription)] DateTime endDate,
+            [ExcelArgument(Name = CommonValues.Parameters.FillSettingName, Description = CommonValues.Parameters.FillSettingDescription)] string fillSetting,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionPrices)] string direction,
+            [ExcelArgument(Name = CommonValues.Parameters.AscendingDescendingName, Description = CommonValues.Parameters.AscendingDescendingDescription)] string ordering,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetCurrencyName, Description = CommonValues.Parameters.TargetCurrencyDescription)] string targetCurrency,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetUnitOfMeasureName, Description = CommonValues.Parameters.TargetUnitOfMeasureDescription)] string targetUnitOfMeasure,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldsName, Description = CommonValues.Parameters.FieldsDescription)] params string[] fields)
         {
             // Several symbols can be requested in one cell by separating them with ';'. For
             // example, "A;B" gives two symbols.
@@ -280,21 +280,21 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns price data history and the price forecast for the selected Symbol. Will convert price data history to specified currency and/or unit of measure if these parameters are entered.",
-            Category = "Melbedor", Name = "GetPriceHistoryWithForecast", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetPriceHistoryWithForecastDescription,
+            Category = CommonValues.ExcelCategory, Name = CommonValues.Functions.GetPriceHistoryWithForecastName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetPriceHistoryWithForecast(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentsSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "Returns price history data for the specified Symbol, Field, Date(s) and Price Calculation Type. The GetPriceCalculationTypes function will return a list of available types to return average or actual prices.")] string priceCalculationType,
-            [ExcelArgument(Name = "StartDate", Description = "By default, the prices are displayed from first available date. To change, input here the start of the historical price period")] DateTime startDate,
-            [ExcelArgument(Name = "EndDate", Description = "By default the prices are displayed up to today. To change, input here the end of the historical price period")] DateTime endDate,
-            [ExcelArgument(Name = "FillSetting", Description = "Determines how the function fills the gaps between the data points. Choose from the following values: ValueOnly (default), CarryForward, Null")] string fillSetting,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default dates are listed vertically. Input \"H\" for horizontal order or \"V\" for vertical order")] string direction,
-            [ExcelArgument(Name = "AscendingDescending", Description = "By default prices are listed in descending chronological order. To change, input D for descending or A for ascending")] string ordering,
-            [ExcelArgument(Name = "TargetCurrency", Description = "By default, the function returns the assessed currency. To convert it into a different currency, specify the 3 letter ISO currency code that you are looking for.")] string targetCurrency,
-            [ExcelArgument(Name = "TargetUnitOfMeasure", Description = "By default, the function returns the assessed unit of measure. To convert it into a different unit of measure, specify the unit of measure that you are looking for.")] string targetUnitOfMeasure,
-            [ExcelArgument(Name = "ForecastType", Description = "If the forecast type is F24M, then the function displays the forecast plus history. If the symbol does not have a forecast only history prices will be returned.")] string forecastType,
-            [ExcelArgument(Name = "HidePreliminary", Description = "If HidePreliminary is false then the function returns both preliminary and non-preliminary price points, if true only non-preliminary price points are returned.")] string hidePreliminaryValue,
-            [ExcelArgument(Name = "Fields", Description = "By default the function displays all available fields. To change, input the required field names separated by ';'. (E.g. Low;High;Currency)")] string fields)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentsSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetPriceHistory)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.StartDateName, Description = CommonValues.Parameters.StartDateDescription)] DateTime startDate,
+            [ExcelArgument(Name = CommonValues.Parameters.EndDateName, Description = CommonValues.Parameters.EndDateDescription)] DateTime endDate,
+            [ExcelArgument(Name = CommonValues.Parameters.FillSettingName, Description = CommonValues.Parameters.FillSettingDescription)] string fillSetting,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionPrices)] string direction,
+            [ExcelArgument(Name = CommonValues.Parameters.AscendingDescendingName, Description = CommonValues.Parameters.AscendingDescendingDescription)] string ordering,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetCurrencyName, Description = CommonValues.Parameters.TargetCurrencyDescription)] string targetCurrency,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetUnitOfMeasureName, Description = CommonValues.Parameters.TargetUnitOfMeasureDescription)] string targetUnitOfMeasure,
+            [ExcelArgument(Name = CommonValues.Parameters.ForecastTypeName, Description = CommonValues.Parameters.ForecastTypeDescription)] string forecastType,
+            [ExcelArgument(Name = CommonValues.Parameters.HidePreliminaryName, Description = CommonValues.Parameters.HidePreliminaryDescription)] string hidePreliminaryValue,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldsArrayName, Description = CommonValues.Parameters.FieldsArrayDescription)] string fields)
         {
             // Only the text "true", in any letter case, hides preliminary points. Blank or any
             // other text, such as "yes" or "1", keeps them.
@@ -329,19 +329,19 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Description = "Returns non preliminary price data history for the selected Symbol. Will convert price data history to specified currency and/or unit of measure if these parameters are entered.",
-            Category = "Melbedor", Name = "GetPriceHistoryNonPreliminary", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Description = CommonValues.Functions.GetPriceHistoryNonPreliminaryDescription,
+            Category = CommonValues.ExcelCategory, Name = CommonValues.Functions.GetPriceHistoryNonPreliminaryName, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetPriceHistoryNonPreliminary(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentsSymbol,
-            [ExcelArgument(Name = "PriceCalculationType", Description = "Returns price history data for the specified Symbol, Field, Date(s) and Price Calculation Type. The GetPriceCalculationTypes function will return a list of available types to return average or actual prices.")] string priceCalculationType,
-            [ExcelArgument(Name = "StartDate", Description = "By default, the prices are displayed from first available date. To change, input here the start of the historical price period")] DateTime startDate,
-            [ExcelArgument(Name = "EndDate", Description = "By default the prices are displayed up to today. To change, input here the end of the historical price period")] DateTime endDate,
-            [ExcelArgument(Name = "FillSetting", Description = "Determines how the function fills the gaps between the data points. Choose from the following values: ValueOnly (default), CarryForward, Null")] string fillSetting,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default dates are listed vertically. Input \"H\" for horizontal order or \"V\" for vertical order")] string direction,
-            [ExcelArgument(Name = "AscendingDescending", Description = "By default prices are listed in descending chronological order. To change, input D for descending or A for ascending")] string ordering,
-            [ExcelArgument(Name = "TargetCurrency", Description = "By default, the function returns the assessed currency. To convert it into a different currency, specify the 3 letter ISO currency code that you are looking for.")] string targetCurrency,
-            [ExcelArgument(Name = "TargetUnitOfMeasure", Description = "By default, the function returns the assessed unit of measure. To convert it into a different unit of measure, specify the unit of measure that you are looking for.")] string targetUnitOfMeasure,
-            [ExcelArgument(Name = "Field ", Description = "By default the function displays all available fields. To change, input the required field names. (E.g. Field1 = Low, Field2 = High, Field 3= Currency)")] params string[] fields)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentsSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.PriceCalculationTypeName, Description = CommonValues.Parameters.PriceCalculationTypeDescriptionGetPriceHistory)] string priceCalculationType,
+            [ExcelArgument(Name = CommonValues.Parameters.StartDateName, Description = CommonValues.Parameters.StartDateDescription)] DateTime startDate,
+            [ExcelArgument(Name = CommonValues.Parameters.EndDateName, Description = CommonValues.Parameters.EndDateDescription)] DateTime endDate,
+            [ExcelArgument(Name = CommonValues.Parameters.FillSettingName, Description = CommonValues.Parameters.FillSettingDescription)] string fillSetting,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionPrices)] string direction,
+            [ExcelArgument(Name = CommonValues.Parameters.AscendingDescendingName, Description = CommonValues.Parameters.AscendingDescendingDescription)] string ordering,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetCurrencyName, Description = CommonValues.Parameters.TargetCurrencyDescription)] string targetCurrency,
+            [ExcelArgument(Name = CommonValues.Parameters.TargetUnitOfMeasureName, Description = CommonValues.Parameters.TargetUnitOfMeasureDescription)] string targetUnitOfMeasure,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldsName, Description = CommonValues.Parameters.FieldsDescription)] params string[] fields)
         {
             // This request is built the same way as the one in GetPriceHistory, except that
             // IncludePreliminary is false.
@@ -369,11 +369,11 @@ namespace Mind.Tricks.Excel.Functions
         }
 
 
-        [ExcelFunction(Name = "GetAvailableCurrencyConversions", Category = "Melbedor", Description = "Returns the available currency conversions for the specified symbol.",
+        [ExcelFunction(Name = CommonValues.Functions.GetAvailableCurrencyConversionsName, Category = CommonValues.ExcelCategory, Description = CommonValues.Functions.GetAvailableCurrencyConversionsDescription,
             HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetAvailableCurrencyConversions(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default currencies are listed horizontally. Input \"H\" for horizontal order or \"V\" for vertical order")] string directionString)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionCurrencies)] string directionString)
         {
             var parameters = new AvailableCurrencyConversionsParameters()
             {
@@ -386,11 +386,11 @@ namespace Mind.Tricks.Excel.Functions
             return _functionGetAvailableCurrencyConversions.InvokeAsync(caller, parameters);
         }
 
-        [ExcelFunction(Name = "GetAvailableUnitofMeasureConversions", Category = "Melbedor", Description = "Returns the available unit of measure conversions for the specified symbol.",
+        [ExcelFunction(Name = CommonValues.Functions.GetAvailableUnitofMeasureConversionsName, Category = CommonValues.ExcelCategory, Description = CommonValues.Functions.GetAvailableUnitofMeasureConversionsDescription,
             HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetAvailableUnitofMeasureConversions(
-            [ExcelArgument(Name = "Symbol", Description = "Melbedor symbol")] string instrumentSymbol,
-            [ExcelArgument(Name = "VerticalHorizontalOrder", Description = "By default unit of measures are listed horizontally. Input \"H\" for horizontal order or \"V\" for vertical order")] string directionString)
+            [ExcelArgument(Name = CommonValues.Parameters.SymbolName, Description = CommonValues.Parameters.SymbolDescription)] string instrumentSymbol,
+            [ExcelArgument(Name = CommonValues.Parameters.VerticalHorizontalOrderName, Description = CommonValues.Parameters.VerticalHorizontalOrderDescriptionUnitOfMeasures)] string directionString)
         {
             var parameters = new AvailableUnitofMeasureConversionsParameters()
             {
@@ -403,13 +403,13 @@ namespace Mind.Tricks.Excel.Functions
             return _functionGetAvailableUnitofMeasureConversions.InvokeAsync(caller, parameters);
         }
 
-        [ExcelFunction(Name = "GetExchangeAverage", Category = "Melbedor",
-            Description = "Returns a rounded exchange average value for the specified exchange, code, date and field.", HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
+        [ExcelFunction(Name = CommonValues.Functions.GetExchangeAverageName, Category = CommonValues.ExcelCategory,
+            Description = CommonValues.Functions.GetExchangeAverageDescription, HelpTopic = "https://help.addin.example/en_US/excel-add-in-help")]
         public static object GetExchangeAverage(
             [ExcelArgument(Name = "Exchange", Description = "Exchange to query (e.g. LME)")] string exchange,
             [ExcelArgument(Name = "Code", Description = "Exchange average code (e.g. CA, ZN, PB)")] string code,
-            [ExcelArgument(Name = "Date", Description = "Date for the price")] DateTime date,
-            [ExcelArgument(Name = "Field", Description = "Defaults to askCash. Valid fields: bidCash, midCash, askCash, bid3M, mid3M, ask3M, bid15M, mid15M, ask15M, bidDec1, askDec1, bidDec2, askDec2, bidDec3, askDec3")] string field = "")
+            [ExcelArgument(Name = CommonValues.Parameters.DateName, Description = CommonValues.Parameters.DateDescription)] DateTime date,
+            [ExcelArgument(Name = CommonValues.Parameters.FieldName, Description = "Defaults to askCash. Valid fields: bidCash, midCash, askCash, bid3M, mid3M, ask3M, bid15M, mid15M, ask15M, bidDec1, askDec1, bidDec2, askDec2, bidDec3, askDec3")] string field = "")
         {
             // Default to askCash if no field specified
             if (string.IsNullOrWhiteSpace(field))
@@ -436,7 +436,7 @@ namespace Mind.Tricks.Excel.Functions
             return _functionGetExchangeAverage.InvokeAsync(caller, parameters);
         }
 
-        [ExcelFunction(Name = "GetIndexCalculation", Category = "Melbedor",
+        [ExcelFunction(Name = "GetIndexCalculation", Category = CommonValues.ExcelCategory,
             Description = "Performs cost index calculations.")]
         public static object GetIndexCalculation(
                 [ExcelArgument(Name = "CalculationType", Description = "Calculation type name")] string calculationType,
