@@ -21,9 +21,9 @@ namespace Mind.Tricks.Excel.AddIns
         /// Recalculates on open only when the setting asks for it and the user has not set
         /// calculation to manual.
         /// </summary>
-        private void OnWorkbookOpen(Microsoft.Office.Interop.Excel.Workbook workbook)
+        private void OnWorkbookOpen(Workbook workbook)
         {
-            Application excelApp = (Microsoft.Office.Interop.Excel.Application)ExcelDnaUtil.Application;
+            Application excelApp = (Application)ExcelDnaUtil.Application;
 
             if (ApplicationContext.Current.SettingsProvider.ForceAutomaticRecalculateOnOpen)
             {

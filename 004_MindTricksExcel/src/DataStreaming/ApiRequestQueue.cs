@@ -142,7 +142,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             string symbol,
             DateTimeOffset startDate,
             DateTimeOffset endDate,
-            String[] requestedFields,
+            string[] requestedFields,
             FillSetting fillSetting = FillSetting.ValueOnly,
             string priceCalculationType = null,
             string targetCurrency = null,
@@ -304,7 +304,7 @@ namespace Mind.Tricks.Excel.DataStreaming
 
                 // Reached only when the requested date is on or after the first assessment, so
                 // missing prices there are put down to the currency conversion.
-                if (!String.IsNullOrWhiteSpace(targetCurrency))
+                if (!string.IsNullOrWhiteSpace(targetCurrency))
                 {
                     return CommonValues.Messages.Errors.NoConversionRateForDate(targetCurrency, requestedDate);
                 }
@@ -376,9 +376,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 {
                     ProgressMessageController.NotifyAwaiting();
 
-                    var response = await _client.ExecutePostTaskAsync<T>(request);
-                
-                    return response;
+                    return await _client.ExecutePostTaskAsync<T>(request);
                 }
                 finally
                 {
@@ -414,9 +412,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 {
                     ProgressMessageController.NotifyAwaiting();
 
-                    var response = await _client.ExecutePostTaskAsync(request);
-                
-                    return response;
+                    return await _client.ExecutePostTaskAsync(request);
                 }
                 finally
                 {
@@ -478,7 +474,7 @@ namespace Mind.Tricks.Excel.DataStreaming
             
             // Logs only whether the header exists; the value itself is never written in this
             // branch.
-            var authHeader = $"Header Present: {request.Parameters.Any(p => p.Name == "Authorization" && p.Type == ParameterType.HttpHeader).ToString()}";
+            var authHeader = $"Header Present: {request.Parameters.Any(p => p.Name == "Authorization" && p.Type == ParameterType.HttpHeader)}";
             
             // For dev, uat and qat environments, log more details about the header value
             if (isDevEnv)
@@ -557,7 +553,7 @@ namespace Mind.Tricks.Excel.DataStreaming
                 case HttpStatusCode.BadRequest:
                     // The cast yields null when the data is of another type, which falls through
                     // to the generic bad request message.
-                    statusCodeError = GetErrorFromInvalidParameters<T>(response.Data as InvalidParametersResponseModel);
+                    statusCodeError = GetErrorFromInvalidParameters(response.Data as InvalidParametersResponseModel);
                     return true;
                 case HttpStatusCode.Unauthorized:
                     statusCodeError = CommonValues.Messages.Errors.Unauthorized;
@@ -577,7 +573,7 @@ namespace Mind.Tricks.Excel.DataStreaming
         /// Only the first invalid parameter is reported; with no parameter details the message
         /// falls back to the status name "BadRequest".
         /// </summary>
-        internal static string GetErrorFromInvalidParameters<T>(InvalidParametersResponseModel invalidParametersModel)
+        internal static string GetErrorFromInvalidParameters(InvalidParametersResponseModel invalidParametersModel)
         {
             string message;
             var paramInfo = invalidParametersModel?.InvalidParameters?.FirstOrDefault();

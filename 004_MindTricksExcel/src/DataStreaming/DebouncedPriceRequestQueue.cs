@@ -32,14 +32,14 @@ namespace Mind.Tricks.Excel.DataStreaming
             while (requestParamsLinkedList.Any())
             {
                 // Find ideal symbol or date to do the bundling by
-                var symbolBundleCount = requestParamsLinkedList.GroupBy(r => r.Symbol).OrderByDescending(g => g.Count()).First();
+                var largestSymbolGroup = requestParamsLinkedList.GroupBy(r => r.Symbol).OrderByDescending(g => g.Count()).First();
                 // Bundles form around whichever single symbol or single date is shared by the most
                 // pending requests, since one call can carry many symbols for one date or many
                 // dates for one symbol.
-                var dateBundleCount = requestParamsLinkedList.GroupBy(r => r.Date).OrderByDescending(g => g.Count()).First();
+                var largestDateGroup = requestParamsLinkedList.GroupBy(r => r.Date).OrderByDescending(g => g.Count()).First();
                 
                 // Prefer date when equal, and cap the bundle at 100 requests
-                var chosenBundle = (dateBundleCount.Count() >= symbolBundleCount.Count() ? dateBundleCount.AsEnumerable() : symbolBundleCount.AsEnumerable()).Take(100).ToList();
+                var chosenBundle = (largestDateGroup.Count() >= largestSymbolGroup.Count() ? largestDateGroup.AsEnumerable() : largestSymbolGroup.AsEnumerable()).Take(100).ToList();
 
                 // Remove the items in this bundle to avoid an infinite loop
                 foreach (var request in chosenBundle)
@@ -93,9 +93,7 @@ namespace Mind.Tricks.Excel.DataStreaming
 
         private ApiInstrumentPrices GetInstrumentPricesFromRestResponse(IRestResponse<InstrumentPricesResponseModel> response, DebouncedPriceRequestParameters requestParameters)
         {
-            var prices = response.Data?.Instruments;
-
-            return prices?.FirstOrDefault(i => ApiRequestQueue.InstrumentEqualityPredicate(i, requestParameters.Symbol));
+            return response.Data?.Instruments?.FirstOrDefault(i => ApiRequestQueue.InstrumentEqualityPredicate(i, requestParameters.Symbol));
         }
 
         private class BundledPricesRequest : BundledRequest

@@ -8,7 +8,7 @@ namespace Mind.Tricks.Excel.Extensions
         public static UriBuilder AddQueryParameters(this UriBuilder uriBuilder, params string[] queryParams)
         {
             // Replaces any existing query; parameters must already be encoded "name=value" pairs.
-            uriBuilder.Query = String.Join("&", queryParams);
+            uriBuilder.Query = string.Join("&", queryParams);
             return uriBuilder;
         }
     }

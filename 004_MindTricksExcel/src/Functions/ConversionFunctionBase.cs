@@ -87,7 +87,7 @@ namespace Mind.Tricks.Excel.Functions
             if (instrumentTypeReferences == null)
                 return (null, CommonValues.Messages.Errors.ServerError(CommonValues.Messages.Errors.NoData));
 
-            var conversions = response.References?.FirstOrDefault()?.Items
+            var conversions = instrumentTypeReferences
                 .ToDictionary(
                     item => item.Id,
                     item => ((TConvertibleReferenceData) item).AvailableConversionIds.OrderBy(id => id).ToArray());

@@ -55,7 +55,7 @@ namespace Mind.Tricks.Excel.Functions
 
             // The key is bound to the calling cell, so the same arguments in two cells are tracked
             // as separate async calls.
-            var result = AsyncTaskUtil.RunTask(this.GetType().Name, parameters.GetCellBoundUniqueKey(caller), asyncCallee);
+            var result = AsyncTaskUtil.RunTask(GetType().Name, parameters.GetCellBoundUniqueKey(caller), asyncCallee);
             // The #N/A that ProcessResultTask returns for a faulted or cancelled task is shown as
             // the getting-data error instead.
             if (result is ExcelError excelError && excelError == ExcelError.ExcelErrorNA)
@@ -143,9 +143,7 @@ namespace Mind.Tricks.Excel.Functions
             }
 
             // Waits for task result - task is Completed as this method is given a Completed task
-            var result = task.GetAwaiter().GetResult();
-
-            var (data, error) = result;
+            var (data, error) = task.GetAwaiter().GetResult();
 
             // Default data, null for reference types, means no data, so the error object is
             // returned and FillMacro is skipped.

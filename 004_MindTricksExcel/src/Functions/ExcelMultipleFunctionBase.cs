@@ -54,7 +54,7 @@ namespace Mind.Tricks.Excel.Functions
             var result = AsyncTaskUtil.RunTask(
                 GetType().Name,
                 parameters.GetCellBoundUniqueKey(caller),
-                async () => await RequestDataAsync(caller, parameters));
+                () => RequestDataAsync(caller, parameters));
 
             // RunTask returns #N/A while the work is still running; it is shown as #GETTING_DATA
             // so it is not mistaken for a failure.

@@ -45,9 +45,7 @@ namespace Mind.Tricks.Excel.Functions
             if (PriceFunctionsDefinitions.AnalyticsClient != null)
             {
                 _queue = new ApiRequestQueue(PriceFunctionsDefinitions.AnalyticsClient);
-                return;
             }
-            _queue = null;
         }
 
         /// <summary>

@@ -75,20 +75,20 @@ namespace Mind.Tricks.Excel.Functions
             // One serializer with the custom converters is shared by every client that is given a
             // handler. It must be registered after the clients exist, and a client created later
             // in this constructor does not get it.
-            var _jsonSerializer = new JsonSerializer();
-            _jsonSerializer.Converters.Add(new ApiReferenceDataConverter());
-            _jsonSerializer.Converters.Add(new ApiPriceConverter());
-            _jsonSerializer.Converters.Add(new ApiForecastPriceConverter());
+            var jsonSerializer = new JsonSerializer();
+            jsonSerializer.Converters.Add(new ApiReferenceDataConverter());
+            jsonSerializer.Converters.Add(new ApiPriceConverter());
+            jsonSerializer.Converters.Add(new ApiForecastPriceConverter());
 
             // This replaces the default JSON handler, so responses marked application/json are
             // read through the custom converters.
-            Client.AddHandler("application/json", new NewtonsoftJsonSerializer(_jsonSerializer));
+            Client.AddHandler("application/json", new NewtonsoftJsonSerializer(jsonSerializer));
 
             // AnalyticsClient is null when its URI is empty or its setup threw, so the handler can
             // only be added when it exists.
             if (AnalyticsClient != null)
             {
-                AnalyticsClient.AddHandler("application/json", new NewtonsoftJsonSerializer(_jsonSerializer));
+                AnalyticsClient.AddHandler("application/json", new NewtonsoftJsonSerializer(jsonSerializer));
             }
 
             // Any failure in building the market-data client is swallowed and leaves

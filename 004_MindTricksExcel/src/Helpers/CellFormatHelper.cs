@@ -11,7 +11,7 @@ namespace Mind.Tricks.Excel.Helpers
         /// Built once on first use and then kept, so later changes to the regional settings are not
         /// picked up until the add-in reloads.
         /// </summary>
-        private static readonly Lazy<(string general, string shortDate, string forecastDate)> _defaultShortDateFormat = new Lazy<(string, string, string)>(() =>
+        private static readonly Lazy<(string general, string shortDate, string forecastDate)> _defaultFormats = new Lazy<(string, string, string)>(() =>
         {
             // The running application's settings are read; a new Application would start another,
             // hidden, spreadsheet process that is never quit.
@@ -32,8 +32,8 @@ namespace Mind.Tricks.Excel.Helpers
             return (generalFormat, shortDateTimeFormat, forecastDateFormat);
         });
 
-        public static string GeneralFormat => _defaultShortDateFormat.Value.general;
-        public static string ShortDateFormat => _defaultShortDateFormat.Value.shortDate;
-        public static string ForecastDateFormat => _defaultShortDateFormat.Value.forecastDate;
+        public static string GeneralFormat => _defaultFormats.Value.general;
+        public static string ShortDateFormat => _defaultFormats.Value.shortDate;
+        public static string ForecastDateFormat => _defaultFormats.Value.forecastDate;
     }
 }

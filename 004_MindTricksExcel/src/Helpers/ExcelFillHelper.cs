@@ -23,9 +23,9 @@ namespace Mind.Tricks.Excel.Helpers
             if (IsValidCall())
             {
                 // The key is stored before the job runs, so a recalculation set off by the job's
-                // own cell writes finds it and returns. The 5 is passed to AddToCache as its
-                // lifetime setting.
-                MemoryCache.Default.AddToCache(cacheLoopProtectingKey, new object(), 5);
+                // own cell writes finds it and returns. LoopProtectionTime is passed to AddToCache
+                // as its lifetime setting.
+                MemoryCache.Default.AddToCache(cacheLoopProtectingKey, new object(), CommonValues.LoopProtectionTime);
                 job();
             }
         }
@@ -66,23 +66,21 @@ namespace Mind.Tricks.Excel.Helpers
             */
             if (direction == Direction.Vertical)
             {
-                var tableData = new TableData
+                return new TableData
                 {
                     Values = new object[rows, columns],
                     Row = (excelReference?.RowFirst ?? 0) + shiftRows,
                     Column = (excelReference?.ColumnFirst ?? 0) + shiftColumns
                 };
-                return tableData;
             }
             else
             {
-                var tableData = new TableData
+                return new TableData
                 {
                     Values = new object[columns, rows],
                     Row = (excelReference?.RowFirst ?? 0) + shiftColumns,
                     Column = (excelReference?.ColumnFirst ?? 0) + shiftRows
                 };
-                return tableData;
             }
         }
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Web;
-using TokenResponse = Mind.Tricks.Excel.Security.TokenResponse;
 
 namespace Mind.Tricks.Excel.Security
 {

@@ -8,11 +8,11 @@ namespace Mind.Tricks.Excel.Security
     /// <summary>
     /// Same folder as the update check store; both files share it.
     /// </summary>
-    public static readonly String TokenStoreDirectory = Path.Combine(
+    public static readonly string TokenStoreDirectory = Path.Combine(
       Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
       CommonValues.ExcelAddinName);
 
-    public static readonly String TokenStoreFile = Path.Combine(
+    public static readonly string TokenStoreFile = Path.Combine(
       Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CommonValues.ExcelAddinVendor,
       CommonValues.ExcelAddinName, CommonValues.TokenFileName);
 

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Mind.Tricks.Excel.Extensions;
 using static Mind.Tricks.Excel.Telemetry.Logging;
 using RestSharp;
@@ -140,18 +142,18 @@ namespace Mind.Tricks.Excel.Security
 
             // Redirects are followed by hand so that the second request can carry the
             // Authorization header.
-            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uriBuilder.ToString());
+            var request = (HttpWebRequest)WebRequest.Create(uriBuilder.ToString());
             request.AllowAutoRedirect = false;
 
-            var response = (System.Net.HttpWebResponse)request.GetResponse();
+            var response = (HttpWebResponse)request.GetResponse();
 
-            if (response.StatusCode == System.Net.HttpStatusCode.Found)
+            if (response.StatusCode == HttpStatusCode.Found)
             {
                 var nextLocation = response.Headers["Location"];
 
-                var continuedRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(nextLocation);
+                var continuedRequest = (HttpWebRequest)WebRequest.Create(nextLocation);
                 continuedRequest.Headers.Add("Authorization", GetAccessToken());
-                continuedRequest.GetResponseAsync().ContinueWith(answer => answer.Result.Close(), System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);
+                continuedRequest.GetResponseAsync().ContinueWith(answer => answer.Result.Close(), TaskContinuationOptions.OnlyOnRanToCompletion);
             }
             response.Close();
         }

@@ -6,8 +6,6 @@ using System.Text;
 using System.Web;
 using static Mind.Tricks.Excel.Telemetry.Logging;
 using Newtonsoft.Json;
-using WebRequest = System.Net.WebRequest;
-using WebResponse = System.Net.WebResponse;
 
 namespace Mind.Tricks.Excel.Security
 {

@@ -17,7 +17,7 @@ namespace Mind.Tricks.Excel.Telemetry
       }
     }
 
-    private static Logger _logger { get; set; } = null;
+    private static Logger _logger;
 
     public static JsonSerializerSettings LogSerializerSettings = new JsonSerializerSettings()
     {

@@ -1,21 +1,23 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
-using ApiPrice = PririVo.Tricks.Api.Domain.Prices.IApiPrice;
+using PririVo.Tricks.Api.Domain.Prices;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Extensions;
 using Mind.Tricks.Excel.Helpers;
+using Mind.Tricks.Excel.Models.Requests;
 using Mind.Tricks.Excel.Models.ViewModels;
 
 namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
 {
     /// <summary>
     ///     Executes the data retrieval of Price data history. Uses the Price History API endpoint to get the data and
-    ///     outputs the <see cref="ApiPrice" />
+    ///     outputs the <see cref="IApiPrice" />
     /// </summary>
-    internal class FunctionGetPriceDataHistory : ExcelFunctionBase<PriceDataHistoryRequestParameters, System.Collections.Generic.List<(ApiPrice, ApiInstrument)>>
+    internal class FunctionGetPriceDataHistory : ExcelFunctionBase<PriceDataHistoryRequestParameters, List<(IApiPrice, ApiInstrument)>>
     {
         private readonly ApiRequestQueue _requestQueue;
 
@@ -40,7 +42,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// <param name="caller">Calling cell</param>
         /// <param name="parameters">Request parameters</param>
         /// <param name="data">Data for filling in excel cell</param>
-        protected override object FillMacro(ExcelReference caller, PriceDataHistoryRequestParameters parameters, System.Collections.Generic.List<(ApiPrice, ApiInstrument)> data)
+        protected override object FillMacro(ExcelReference caller, PriceDataHistoryRequestParameters parameters, List<(IApiPrice, ApiInstrument)> data)
         {
             // Each price is paired with the same instrument, so every view model carries the
             // instrument details next to its own price values.
@@ -48,7 +50,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
 
             // Any order other than Ascending, including an unset value, sorts newest first. ToList
             // fixes the order once so the fill below enumerates it only once.
-            var orderedModels = parameters.Order == Models.Requests.Order.Ascending
+            var orderedModels = parameters.Order == Order.Ascending
                 ? priceWithDetails.OrderBy(p => p.Date).ToList()
                 : priceWithDetails.OrderByDescending(p => p.Date).ToList();
 
@@ -73,7 +75,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// </summary>
         /// <param name="parameters">Request parameters</param>
         /// <returns>Returns the list of prices paired with their instrument for calculation.</returns>
-        protected override async Task<(System.Collections.Generic.List<(ApiPrice, ApiInstrument)> requestedData, object error)> GetData(PriceDataHistoryRequestParameters parameters)
+        protected override async Task<(List<(IApiPrice, ApiInstrument)> requestedData, object error)> GetData(PriceDataHistoryRequestParameters parameters)
         {
             // Both requests are queued before either is awaited so they can run at the same time
             // rather than one after the other.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
-using ApiPrice = PririVo.Tricks.Api.Domain.Prices.IApiPrice;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Extensions;
@@ -42,7 +41,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
     /// Lists instruments whose description contains the filter text, one instrument per row or
     /// column, with fixed reference fields.
     /// </summary>
-    internal class FunctionGetReferenceData : ExcelFunctionBase<ReferenceDataRequestParameters, System.Collections.Generic.List<ApiInstrument>>
+    internal class FunctionGetReferenceData : ExcelFunctionBase<ReferenceDataRequestParameters, List<ApiInstrument>>
     {
         private readonly ApiRequestQueue _requestQueue;
 
@@ -68,7 +67,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// <param name="caller">Calling cell</param>
         /// <param name="parameters">Request parameters</param>
         /// <param name="instruments">Data for filling in excel cell</param>
-        protected override object FillMacro(ExcelReference caller, ReferenceDataRequestParameters parameters, System.Collections.Generic.List<ApiInstrument> instruments)
+        protected override object FillMacro(ExcelReference caller, ReferenceDataRequestParameters parameters, List<ApiInstrument> instruments)
         {
             var filteredInstruments = instruments
                 .Where(instrument => instrument.Description.IndexOf(parameters.Filter, StringComparison.InvariantCultureIgnoreCase) >= 0)
@@ -100,7 +99,7 @@ namespace Mind.Tricks.Excel.Functions.LegacyPriceFunctions
         /// <param name="parameters">Request parameters</param>
         /// <returns>Returns the instruments data
         /// For Error data returned as null. Null should be returned in case we do not have symbols availiable. Function returns proper response for null. </returns>
-        protected override Task<(System.Collections.Generic.List<ApiInstrument> requestedData, object error)> GetData(ReferenceDataRequestParameters parameters)
+        protected override Task<(List<ApiInstrument> requestedData, object error)> GetData(ReferenceDataRequestParameters parameters)
         {
             // All instruments are fetched with no symbol, and filtering happens only at fill time,
             // so a change to Filter needs no new request.

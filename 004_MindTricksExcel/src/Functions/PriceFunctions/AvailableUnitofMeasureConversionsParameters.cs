@@ -1,5 +1,4 @@
 using PririVo.Tricks.Data.Domain.Models.References;
-using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
 
 namespace Mind.Tricks.Excel.Functions.PriceFunctions
 {

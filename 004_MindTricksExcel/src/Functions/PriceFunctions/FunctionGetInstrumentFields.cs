@@ -40,13 +40,13 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         {
             // The key ties this fill to the calling cell, so writing neighbouring cells does not
             // start the same fill again in a loop.
-            var cachedParameters = parameters.GetCellBoundUniqueKey(caller);
+            var cellBoundKey = parameters.GetCellBoundUniqueKey(caller);
             ExcelFillHelper.ExecuteWithLoopProtection(() =>
             {
                 // Toggle flips the chosen direction before writing the headers. The first name is
                 // skipped because it already goes in the calling cell.
                 ExcelFillHelper.InsertHeaders(caller, fieldsNames.AsSpan(1), parameters.Direction.Toggle());
-            }, cachedParameters);
+            }, cellBoundKey);
 
             return fieldsNames[0];
         }

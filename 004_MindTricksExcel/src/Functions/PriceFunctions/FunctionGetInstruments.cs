@@ -54,14 +54,14 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
 
             // Ties the fill to the calling cell so writing the results does not cause the same
             // fill to run again.
-            var cachedParameters = parameters.GetCellBoundUniqueKey(caller);
+            var cellBoundKey = parameters.GetCellBoundUniqueKey(caller);
             ExcelFillHelper.ExecuteWithLoopProtection(() =>
             {
                 // Headers start at the second field because the first one is returned as the
                 // calling cell's value.
                 ExcelFillHelper.InsertHeaders(caller, _responseFields.AsSpan(1), parameters.Direction);
                 ExcelFillHelper.InsertValues(caller, _responseFields, filteredInstruments, parameters.Direction);
-            }, cachedParameters);
+            }, cellBoundKey);
 
             return _responseFields[0];
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
-using ApiPrice = PririVo.Tricks.Api.Domain.Prices.IApiPrice;
+using PririVo.Tricks.Api.Domain.Prices;
 using ExcelDna.Integration;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Extensions;
@@ -12,7 +12,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
     /// <summary>
     /// Base class for getting latest price
     /// </summary>
-    internal class FunctionGetLatestPrice<TParameters> : ExcelFunctionBase<TParameters, (ApiPrice Price, ApiInstrument Instrument)>
+    internal class FunctionGetLatestPrice<TParameters> : ExcelFunctionBase<TParameters, (IApiPrice Price, ApiInstrument Instrument)>
         where TParameters : LatestPriceRequestParameters
     {
         /// <summary>
@@ -36,7 +36,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
         /// <inheritdoc/>
-        protected override object FillMacro(ExcelReference caller, TParameters parameters, (ApiPrice Price, ApiInstrument Instrument) data)
+        protected override object FillMacro(ExcelReference caller, TParameters parameters, (IApiPrice Price, ApiInstrument Instrument) data)
         {
             // Conversion to the target currency and unit of measure is applied in the view model;
             // null targets go in unchanged.
@@ -54,18 +54,15 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
         /// <inheritdoc/>
-        protected virtual Task<(ApiPrice Price, object Error)> GetPriceData(TParameters parameters)
+        protected virtual Task<(IApiPrice Price, object Error)> GetPriceData(TParameters parameters)
         {
             // default(DateTimeOffset) means no date, which asks for the latest price.
-            var latestPriceTask =
-                RequestQueue.AddPriceRequest(parameters.Symbol, FunctionName, default(DateTimeOffset), 
-                    parameters.PriceCalculationType, parameters.TargetCurrency, parameters.TargetUnitOfMeasure);
-
-            return latestPriceTask;
+            return RequestQueue.AddPriceRequest(parameters.Symbol, FunctionName, default(DateTimeOffset), 
+                parameters.PriceCalculationType, parameters.TargetCurrency, parameters.TargetUnitOfMeasure);
         }
 
         /// <inheritdoc/>
-        protected override async Task<((ApiPrice Price, ApiInstrument Instrument) requestedData, object error)> GetData(TParameters parameters)
+        protected override async Task<((IApiPrice Price, ApiInstrument Instrument) requestedData, object error)> GetData(TParameters parameters)
         {
             // The price is awaited before the instrument is requested, so the two run one after
             // the other and a price error skips the instrument call.

@@ -1,7 +1,7 @@
 using Mind.Tricks.Excel.DataStreaming;
 using System.Threading.Tasks;
 using ApiInstrument = PririVo.Tricks.Api.Domain.Instruments.ApiInstrument;
-using ApiPrice = PririVo.Tricks.Api.Domain.Prices.IApiPrice;
+using PririVo.Tricks.Api.Domain.Prices;
 
 namespace Mind.Tricks.Excel.Functions.PriceFunctions
 {
@@ -27,7 +27,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         }
 
         /// <inheritdoc/>
-        protected override Task<(ApiPrice Price, object Error)> GetPriceData(PriceRequestParameters parameters)
+        protected override Task<(IApiPrice Price, object Error)> GetPriceData(PriceRequestParameters parameters)
         {
             // Same as the latest price request, but with the validated Date in place of the unset
             // date.

@@ -49,7 +49,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 Enumerable.Empty<string>() :
                 data.PriceCalculationTypeIds.Select(priceCalculationTypeId => priceCalculationTypeId.ToString());
 
-            var averageTypes = s_actualsPriceCalculationType
+            var priceCalculationTypes = s_actualsPriceCalculationType
                 .Concat(priceCalculationTypeIds)
                 .ToArray();
 
@@ -57,12 +57,12 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             {
                 // The direction is toggled, so the types run across the fill direction; vertical
                 // fill lays them out horizontally.
-                ExcelFillHelper.InsertHeaders(caller, averageTypes.AsSpan(1),
+                ExcelFillHelper.InsertHeaders(caller, priceCalculationTypes.AsSpan(1),
                     DirectionHelper.Toggle(parameters.Direction));
             }, key);
 
             // Actual is always returned into the caller cell, and the remaining types follow it.
-            return averageTypes[0];
+            return priceCalculationTypes[0];
         }
 
         /// <inheritdoc/>

@@ -31,12 +31,12 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
             var kvp = listOfPrices.First();
 
             PriceHistoryData prices = kvp.Value;
-            var pricesDatesInDescOrder = parameters.Order == Order.Descending
+            var orderedDates = parameters.Order == Order.Descending
                 ? prices.DatesInDescOrder
                 : [.. ReverseOrder(prices.DatesInDescOrder)];
 
             var priceWithDetailsSorted = new List<PriceViewModel>(prices.DatesInDescOrder.Count);
-            foreach (var date in pricesDatesInDescOrder)
+            foreach (var date in orderedDates)
                 priceWithDetailsSorted.Add(prices.Prices.TryGetValue(date, out var price)
                     ? new PriceViewModel(price, prices.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure)
                     : new PriceViewModel(date));
@@ -156,12 +156,12 @@ internal abstract class FunctionGetPriceHistoryBase(ApiCache apiCache, ApiReques
         var data = new Dictionary<string, PriceHistoryData>();
         foreach (var symbol in parameters.Symbols)
         {
-            var (apiPrices, calendar, noPricedErrorMessage) = await _requestQueue.AddPriceHistoryRequestAsync(FunctionName, symbol, parameters.StartDate, parameters.EndDate, parameters.FillSetting, parameters.PriceCalculationType, parameters.TargetCurrency, parameters.TargetUnitOfMeasure);
+            var (apiPrices, calendar, noPricesErrorMessage) = await _requestQueue.AddPriceHistoryRequestAsync(FunctionName, symbol, parameters.StartDate, parameters.EndDate, parameters.FillSetting, parameters.PriceCalculationType, parameters.TargetCurrency, parameters.TargetUnitOfMeasure);
 
             // The first symbol that fails stops the whole request, and its error message is
             // returned in place of data.
-            if (noPricedErrorMessage is not null)
-                return (null, noPricedErrorMessage);
+            if (noPricesErrorMessage is not null)
+                return (null, noPricesErrorMessage);
 
             var (instrument, noInstrumentError) = await _requestQueue.AddInstrumentRequest(symbol, FunctionName);
 

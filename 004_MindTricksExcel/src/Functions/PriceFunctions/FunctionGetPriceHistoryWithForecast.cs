@@ -1,6 +1,7 @@
 using PririVo.Tricks.Api.Domain.Prices;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Models.Requests;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,7 +17,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// Builds the per-date price map for one symbol. ToDictionary throws on two prices with the
         /// same RequestedDate, so the input must hold one price per date.
         /// </summary>
-        protected override Dictionary<System.DateTimeOffset, IApiPrice> GetPriceData(List<IApiPrice> apiPrices, FillSetting settings, bool hidePreliminary = false)
+        protected override Dictionary<DateTimeOffset, IApiPrice> GetPriceData(List<IApiPrice> apiPrices, FillSetting settings, bool hidePreliminary = false)
         {
             if (!hidePreliminary)
             {
@@ -28,7 +29,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             if (settings == FillSetting.CarryForward)
             {
                 // Fills gaps caused by preliminary prices by carrying the last known non-preliminary price forward.
-                Dictionary<System.DateTimeOffset, IApiPrice> processedPrices = new Dictionary<System.DateTimeOffset, IApiPrice>();
+                Dictionary<DateTimeOffset, IApiPrice> processedPrices = new Dictionary<DateTimeOffset, IApiPrice>();
                 List<IApiPrice> nonPreliminaryPrices = apiPrices.Where(x => x.PreliminaryPrice != true).ToList();
                 IApiPrice lastNonPreliminaryPrice = null;
 
@@ -70,20 +71,20 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                 .ToDictionary(price => price.RequestedDate);
         }
 
-        protected override Dictionary<System.DateTime, IApiForecastPrice> GetForecastPriceData(List<IApiForecastPrice> apiPrices, FillSetting settings)
+        protected override Dictionary<DateTime, IApiForecastPrice> GetForecastPriceData(List<IApiForecastPrice> apiPrices, FillSetting settings)
         {
             // Keys on the calendar day only, so two forecasts on the same day with different times
             // make ToDictionary throw.
             return apiPrices.ToDictionary(price => price.Date.Date);
         }
 
-        protected override List<System.DateTime> GetDates(List<IApiPrice> apiPrices, List<System.DateTime> dates, FillSetting settings)
+        protected override List<DateTime> GetDates(List<IApiPrice> apiPrices, List<DateTime> dates, FillSetting settings)
         {
             // With ValueOnly, preliminary dates are removed from the row dates so no empty rows
             // are written. The match is on the exact DateTime, including the time of day.
             if (settings == FillSetting.ValueOnly)
             {
-               List<System.DateTime> missingDates = apiPrices.Where(p => p.PreliminaryPrice == true)
+               List<DateTime> missingDates = apiPrices.Where(p => p.PreliminaryPrice == true)
                     .Select(price => price.RequestedDate.DateTime).ToList();
 
                 return dates.Except(missingDates).ToList();
@@ -92,7 +93,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             return dates;
         }
 
-        protected override List<System.DateTime> GetForecastDates(List<IApiForecastPrice> forecastPrices)
+        protected override List<DateTime> GetForecastDates(List<IApiForecastPrice> forecastPrices)
         {
             return forecastPrices.Select(x => x.Date.Date).ToList();
         }

@@ -1,3 +1,4 @@
+using PririVo.Tricks.Api.Domain.Instruments;
 using PririVo.Tricks.Api.Domain.Prices;
 using Mind.Tricks.Excel.DataStreaming;
 using Mind.Tricks.Excel.Functions.Validation;
@@ -33,11 +34,10 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             IDictionary<string, PriceHistoryDataWithForecast> dataCollection)
         {
             var inputSymbolCount = parameters.Symbols.Length;
-            var distinctSymbolCount = parameters.Symbols.Distinct().Count(); 
 
             // This is true for any multi-symbol request, even without repeats, so every
             // multi-symbol call takes the mapping path.
-            bool hasDuplicateInputs = inputSymbolCount > 1;
+            bool hasSeveralSymbols = inputSymbolCount > 1;
 
             var sortedDates = ExcelFillHelper.GetSortedDates(parameters, dataCollection);
             var sortedForecastDates = ExcelFillHelper.GetSortedForecastDates(parameters, dataCollection);
@@ -49,7 +49,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             var symbolsWithoutPricesIndexes = new List<int>();
 
             // Use duplicates logic when more than one symbol is requested.
-            if (hasDuplicateInputs)
+            if (hasSeveralSymbols)
             {
                 // Create symbol mapping
                 List<SymbolInfo> symbolMapping = ExcelFillHelper.CreateSymbolMapping(parameters.Symbols);
@@ -68,8 +68,8 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                     // to the header builder through the mapping.
                     if (!symbolInfo.IsDuplicate && dataCollection.ContainsKey(symbolInfo.Symbol))
                     {
-                        var parametersWithSymbol = dataCollection[symbolInfo.Symbol];
-                        if (!parametersWithSymbol.ForecastPrices.Any() && !parametersWithSymbol.Prices.Any())
+                        var symbolData = dataCollection[symbolInfo.Symbol];
+                        if (!symbolData.ForecastPrices.Any() && !symbolData.Prices.Any())
                         {
                             symbolsWithoutPricesIndexes.Add(i);
                         }
@@ -183,13 +183,13 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
                         data[symbol] = new PriceHistoryDataWithForecast
                         {
                             DatesInDescOrder = new List<DateTime>(),
-                            Instrument = new PririVo.Tricks.Api.Domain.Instruments.ApiInstrument { Symbol = symbol },
-                            Prices = new Dictionary<System.DateTimeOffset, IApiPrice>(),
-                            ForecastPrices = new Dictionary<System.DateTime, IApiForecastPrice>()
+                            Instrument = new ApiInstrument { Symbol = symbol },
+                            Prices = new Dictionary<DateTimeOffset, IApiPrice>(),
+                            ForecastPrices = new Dictionary<DateTime, IApiForecastPrice>()
                         };
                         // The count reaches the total only if all symbols failed, because this
                         // branch skips the instrument request and the data assignment.
-                        if (noPricesErrorCount >= uniqueSymbols.Count())
+                        if (noPricesErrorCount >= uniqueSymbols.Length)
                             return (null, error);
                         continue;
                     }
@@ -215,13 +215,13 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
             return (data, null);
         }
 
-        protected abstract Dictionary<System.DateTimeOffset, IApiPrice> GetPriceData(List<IApiPrice> apiPrices, FillSetting settings, bool hidePreliminary);
+        protected abstract Dictionary<DateTimeOffset, IApiPrice> GetPriceData(List<IApiPrice> apiPrices, FillSetting settings, bool hidePreliminary);
 
-        protected abstract Dictionary<System.DateTime, IApiForecastPrice> GetForecastPriceData(List<IApiForecastPrice> apiPrices, FillSetting settings);
+        protected abstract Dictionary<DateTime, IApiForecastPrice> GetForecastPriceData(List<IApiForecastPrice> apiPrices, FillSetting settings);
 
-        protected abstract List<System.DateTime> GetDates(List<IApiPrice> apiPrices, List<System.DateTime> dates, FillSetting settings);
+        protected abstract List<DateTime> GetDates(List<IApiPrice> apiPrices, List<DateTime> dates, FillSetting settings);
 
-        protected abstract List<System.DateTime> GetForecastDates(List<IApiForecastPrice> forecastPrices);
+        protected abstract List<DateTime> GetForecastDates(List<IApiForecastPrice> forecastPrices);
     }
     /// <summary>
     /// This is one entry per input symbol, in input order. IsDuplicate marks a symbol that was

@@ -47,7 +47,7 @@ namespace Mind.Tricks.Excel.Functions.PriceFunctions
         /// these share a cached result. Symbols and the parts are separated, so ["AB","C"] and
         /// ["A","BC"] give two keys.
         /// </summary>
-        public override string CacheKey => String.Join("|", base.CacheKey, String.Join(";", Symbols), StartDate.Date, EndDate.Date, PriceCalculationType, FillSetting, TargetCurrency, TargetUnitOfMeasure, IncludePreliminary);
+        public override string CacheKey => string.Join("|", base.CacheKey, string.Join(";", Symbols), StartDate.Date, EndDate.Date, PriceCalculationType, FillSetting, TargetCurrency, TargetUnitOfMeasure, IncludePreliminary);
 
 
         public string[] RequestedFields { get; private set; }
