@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
@@ -271,14 +272,14 @@ namespace Mind.Tricks.Excel.ViewModels
     {
       Logger.Trace("Received auth code, requesting token");
 
-      var list = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>
+      var list = new List<KeyValuePair<string, string>>
       {
-        new System.Collections.Generic.KeyValuePair<string, string>("grant_type", "authorization_code"),
-        new System.Collections.Generic.KeyValuePair<string, string>("code", code),
-        new System.Collections.Generic.KeyValuePair<string, string>("scope", _scope),
-        new System.Collections.Generic.KeyValuePair<string, string>("client_id", _clientId),
-        new System.Collections.Generic.KeyValuePair<string, string>("client_secret", _clientSecret),
-        new System.Collections.Generic.KeyValuePair<string, string>("redirect_uri", _redirectUri)
+        new KeyValuePair<string, string>("grant_type", "authorization_code"),
+        new KeyValuePair<string, string>("code", code),
+        new KeyValuePair<string, string>("scope", _scope),
+        new KeyValuePair<string, string>("client_id", _clientId),
+        new KeyValuePair<string, string>("client_secret", _clientSecret),
+        new KeyValuePair<string, string>("redirect_uri", _redirectUri)
       };
       var val = _authRequest.Authenticate(ApplicationContext.Current.SettingsProvider.AuthenticationUri, list);
 

@@ -10,10 +10,10 @@ namespace Mind.Tricks.Excel.Models.Requests
         /// <summary>
         /// Values start at 1, so a default of zero matches no direction.
         /// </summary>
-        [Description("h")]
+        [Description(CommonValues.ParameterValues.HorizontalDirection)]
         Horizontal = 1,
 
-        [Description("v")]
+        [Description(CommonValues.ParameterValues.VerticalDirection)]
         Vertical = 2
     }
 }

@@ -7,10 +7,10 @@ namespace Mind.Tricks.Excel.Models.Requests
     /// </summary>
     internal enum Order
     {
-        [Description("a")]
+        [Description(CommonValues.ParameterValues.AscendingOrder)]
         Ascending = 1,
 
-        [Description("d")]
+        [Description(CommonValues.ParameterValues.DescendingOrder)]
         Descending = 2
     }
 }

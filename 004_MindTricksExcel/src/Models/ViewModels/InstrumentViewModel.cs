@@ -1,3 +1,4 @@
+using System;
 using PririVo.Tricks.Api.Domain.Instruments;
 
 namespace Mind.Tricks.Excel.Models.ViewModels
@@ -58,7 +59,7 @@ namespace Mind.Tricks.Excel.Models.ViewModels
         /// <summary>
         /// Null when the instrument has no launch date.
         /// </summary>
-        public System.DateTimeOffset? LaunchDate { get; set; }
+        public DateTimeOffset? LaunchDate { get; set; }
         
         public string ShortDescription { get; }
 

@@ -72,163 +72,163 @@ namespace Mind.Tricks.Excel.Models.ViewModels
             // leaves every field of that month null instead of throwing. If a curve list has two
             // entries with the same ForwardCode, only the first in list order is used, so all ten
             // fields of a month always come from one entry.
-            M1Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.Low;
-            M1LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.LowChangeSincePrevious;
-            M1Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.Mid;
-            M1MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.MidChangeSincePrevious;
-            M1High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.High;
-            M1HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.HighChangeSincePrevious;
+            M1Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.Low;
+            M1LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.LowChangeSincePrevious;
+            M1Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.Mid;
+            M1MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.MidChangeSincePrevious;
+            M1High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.High;
+            M1HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.HighChangeSincePrevious;
             M1ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.ExchangeContractCode;
-            M1ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.ExchangeContractCode;
+            M1ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.ForwardMonth;
             M1ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.ExchangeContractMonth;
             M1ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M1")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M1)?.ExchangeContractYear;
 
             #endregion
 
             #region M2
 
-            M2Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.Low;
-            M2LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.LowChangeSincePrevious;
-            M2Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.Mid;
-            M2MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.MidChangeSincePrevious;
-            M2High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.High;
-            M2HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.HighChangeSincePrevious;
+            M2Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.Low;
+            M2LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.LowChangeSincePrevious;
+            M2Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.Mid;
+            M2MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.MidChangeSincePrevious;
+            M2High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.High;
+            M2HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.HighChangeSincePrevious;
             M2ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.ExchangeContractCode;
-            M2ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.ExchangeContractCode;
+            M2ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.ForwardMonth;
             M2ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.ExchangeContractMonth;
             M2ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M2")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M2)?.ExchangeContractYear;
 
             #endregion
 
             #region M3
 
-            M3Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.Low;
-            M3LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.LowChangeSincePrevious;
-            M3Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.Mid;
-            M3MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.MidChangeSincePrevious;
-            M3High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.High;
-            M3HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.HighChangeSincePrevious;
+            M3Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.Low;
+            M3LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.LowChangeSincePrevious;
+            M3Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.Mid;
+            M3MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.MidChangeSincePrevious;
+            M3High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.High;
+            M3HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.HighChangeSincePrevious;
             M3ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.ExchangeContractCode;
-            M3ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.ExchangeContractCode;
+            M3ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.ForwardMonth;
             M3ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.ExchangeContractMonth;
             M3ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M3")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M3)?.ExchangeContractYear;
 
             #endregion
 
             #region M4
 
-            M4Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.Low;
-            M4LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.LowChangeSincePrevious;
-            M4Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.Mid;
-            M4MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.MidChangeSincePrevious;
-            M4High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.High;
-            M4HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.HighChangeSincePrevious;
+            M4Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.Low;
+            M4LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.LowChangeSincePrevious;
+            M4Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.Mid;
+            M4MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.MidChangeSincePrevious;
+            M4High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.High;
+            M4HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.HighChangeSincePrevious;
             M4ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.ExchangeContractCode;
-            M4ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.ExchangeContractCode;
+            M4ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.ForwardMonth;
             M4ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.ExchangeContractMonth;
             M4ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M4")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M4)?.ExchangeContractYear;
 
             #endregion
 
             #region M5
 
-            M5Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.Low;
-            M5LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.LowChangeSincePrevious;
-            M5Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.Mid;
-            M5MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.MidChangeSincePrevious;
-            M5High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.High;
-            M5HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.HighChangeSincePrevious;
+            M5Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.Low;
+            M5LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.LowChangeSincePrevious;
+            M5Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.Mid;
+            M5MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.MidChangeSincePrevious;
+            M5High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.High;
+            M5HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.HighChangeSincePrevious;
             M5ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.ExchangeContractCode;
-            M5ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.ExchangeContractCode;
+            M5ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.ForwardMonth;
             M5ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.ExchangeContractMonth;
             M5ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M5")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M5)?.ExchangeContractYear;
 
             #endregion
 
             #region M6
 
-            M6Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.Low;
-            M6LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.LowChangeSincePrevious;
-            M6Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.Mid;
-            M6MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.MidChangeSincePrevious;
-            M6High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.High;
-            M6HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.HighChangeSincePrevious;
+            M6Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.Low;
+            M6LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.LowChangeSincePrevious;
+            M6Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.Mid;
+            M6MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.MidChangeSincePrevious;
+            M6High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.High;
+            M6HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.HighChangeSincePrevious;
             M6ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.ExchangeContractCode;
-            M6ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.ExchangeContractCode;
+            M6ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.ForwardMonth;
             M6ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.ExchangeContractMonth;
             M6ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M6")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M6)?.ExchangeContractYear;
 
             #endregion
 
             #region M7
 
-            M7Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.Low;
-            M7LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.LowChangeSincePrevious;
-            M7Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.Mid;
-            M7MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.MidChangeSincePrevious;
-            M7High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.High;
-            M7HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.HighChangeSincePrevious;
+            M7Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.Low;
+            M7LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.LowChangeSincePrevious;
+            M7Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.Mid;
+            M7MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.MidChangeSincePrevious;
+            M7High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.High;
+            M7HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.HighChangeSincePrevious;
             M7ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.ExchangeContractCode;
-            M7ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.ExchangeContractCode;
+            M7ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.ForwardMonth;
             M7ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.ExchangeContractMonth;
             M7ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M7")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M7)?.ExchangeContractYear;
 
             #endregion
 
             #region M8
 
-            M8Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.Low;
-            M8LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.LowChangeSincePrevious;
-            M8Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.Mid;
-            M8MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.MidChangeSincePrevious;
-            M8High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.High;
-            M8HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.HighChangeSincePrevious;
+            M8Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.Low;
+            M8LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.LowChangeSincePrevious;
+            M8Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.Mid;
+            M8MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.MidChangeSincePrevious;
+            M8High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.High;
+            M8HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.HighChangeSincePrevious;
             M8ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.ExchangeContractCode;
-            M8ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.ExchangeContractCode;
+            M8ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.ForwardMonth;
             M8ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.ExchangeContractMonth;
             M8ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M8")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M8)?.ExchangeContractYear;
 
             #endregion
 
             #region M9
 
-            M9Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.Low;
-            M9LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.LowChangeSincePrevious;
-            M9Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.Mid;
-            M9MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.MidChangeSincePrevious;
-            M9High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.High;
-            M9HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.HighChangeSincePrevious;
+            M9Low = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.Low;
+            M9LowChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.LowChangeSincePrevious;
+            M9Mid = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.Mid;
+            M9MidChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.MidChangeSincePrevious;
+            M9High = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.High;
+            M9HighChange = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.HighChangeSincePrevious;
             M9ExchangeContractCode =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.ExchangeContractCode;
-            M9ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.ForwardMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.ExchangeContractCode;
+            M9ForwardMonth = price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.ForwardMonth;
             M9ExchangeContractMonth =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.ExchangeContractMonth;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.ExchangeContractMonth;
             M9ExchangeContractYear =
-                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == "M9")?.ExchangeContractYear;
+                price.ForwardCurves?.FirstOrDefault(x => x.ForwardCode == CommonValues.ForwardCodes.M9)?.ExchangeContractYear;
 
             #endregion
         }
