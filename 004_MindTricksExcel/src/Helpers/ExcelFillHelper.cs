@@ -247,9 +247,8 @@ namespace Mind.Tricks.Excel.Helpers
             var tableData = GetTableData(excelReference, direction, rowsCount, fieldsCount * maxElements, 0, 1);
 
             var properties = typeof(T).GetProperties();
-            var calcRow = 0;
 
-            calcRow = FillCells(values, excelReference, fieldsCount, propertyNames, direction, rowsCount, properties, tableData, calcRow);
+            FillCells(values, excelReference, fieldsCount, propertyNames, direction, rowsCount, properties, tableData, 0);
 
             Validate(tableData.Values);
 
@@ -425,7 +424,7 @@ namespace Mind.Tricks.Excel.Helpers
                                 var propType = foundProperty.PropertyType;
                                 var specificCell = GetSpecificCellFromLine(column, calcRow);
 
-                                object? val;
+                                object val;
 
                                 if (symbolInfo.IsDuplicate)
                                 {
@@ -541,9 +540,7 @@ namespace Mind.Tricks.Excel.Helpers
                 columnLast = columnFirst;
             }
 
-            var specificCell = new ExcelReference(rowFirst, rowLast, columnFirst, columnLast, line.SheetId);
-
-            return specificCell;
+            return new ExcelReference(rowFirst, rowLast, columnFirst, columnLast, line.SheetId);
         }
 
         /// <summary>
@@ -607,16 +604,16 @@ namespace Mind.Tricks.Excel.Helpers
             if (parameters.PriceCalculationType == CommonValues.PriceCalculationTypeWeeklyAverage && parameters.RequestedFields.HasPeriod())
             {
                 // Get All Forecast Prices With Ordering
-                var sortedForecastPrices = dataCollection.SelectMany(x => x.Value.ForecastPrices.Keys).Distinct().OrderByDescending(x => x);
+                var sortedForecastDates = dataCollection.SelectMany(x => x.Value.ForecastPrices.Keys).Distinct().OrderByDescending(x => x);
 
                 // Flip Ordering If Ascending Is Desired
                 if (parameters.Order != Order.Descending)
                 {
-                    return sortedForecastPrices.Reverse();
+                    return sortedForecastDates.Reverse();
                 }
                 else
                 {
-                    return sortedForecastPrices;
+                    return sortedForecastDates;
                 }
             }
             return GetSortedForecastConsolidationKeys(parameters, dataCollection).Where(k => DateTime.TryParse(k, out _)).Select(k => DateTime.Parse(k));
@@ -665,7 +662,7 @@ namespace Mind.Tricks.Excel.Helpers
                         // Every date adds exactly one entry per instrument, even when empty. Each
                         // date's list then grows in step with the calls, and list position tracks
                         // the instrument.
-                        row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                        row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                     }
                     else
                     {
@@ -726,7 +723,7 @@ namespace Mind.Tricks.Excel.Helpers
                             var data = dataCollection[symbolInfo.Symbol];
                             if (data.ForecastPrices.TryGetValue(date, out var forecastPrice))
                             {
-                                row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                             }
                             else
                             {
@@ -789,7 +786,7 @@ namespace Mind.Tricks.Excel.Helpers
                     var row = priceRows[date];
                     if (data.Prices.TryGetValue(date, out var price))
                     {
-                        row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                        row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                     }
                     else
                     {
@@ -859,7 +856,7 @@ namespace Mind.Tricks.Excel.Helpers
                             var data = dataCollection[symbolInfo.Symbol];
                             if (data.Prices.TryGetValue(date, out var price))
                             {
-                                row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                             }
                             else
                             {
@@ -914,7 +911,7 @@ namespace Mind.Tricks.Excel.Helpers
             headers.AddRange(dateFields);
 
             // Add symbol-specific columns
-            for (var calcRow = 0; calcRow < maxElements; calcRow++)
+            for (var element = 0; element < maxElements; element++)
             {
                 headers.AddRange(symbolsFields);
             }
@@ -1091,15 +1088,15 @@ namespace Mind.Tricks.Excel.Helpers
             else
             {
                 // Date logic for forecasts
-                var sortedForecastPrices = dataCollection.SelectMany(x => x.Value.ForecastPrices.Keys).Distinct().OrderByDescending(x => x);
+                var sortedForecastDates = dataCollection.SelectMany(x => x.Value.ForecastPrices.Keys).Distinct().OrderByDescending(x => x);
                 IEnumerable<DateTime> processed;
                 if (parameters.Order != Order.Descending)
                 {
-                    processed = sortedForecastPrices.Reverse();
+                    processed = sortedForecastDates.Reverse();
                 }
                 else
                 {
-                    processed = sortedForecastPrices;
+                    processed = sortedForecastDates;
                 }
                 return processed.Select(d => d.ToString("yyyy-MM-dd"));
             }
@@ -1129,7 +1126,7 @@ namespace Mind.Tricks.Excel.Helpers
                     var priceItem = data.Prices.Values.FirstOrDefault(p => p.AssessmentPeriod == key);
                     if (priceItem != null)
                     {
-                        row.Add(new PriceViewModel(priceItem, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                        row.Add(new PriceViewModel(priceItem, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                     }
                     else
                     {
@@ -1146,7 +1143,7 @@ namespace Mind.Tricks.Excel.Helpers
                     {
                         if (data.Prices.TryGetValue(date, out var price))
                         {
-                            row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                            row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                         }
                         else
                         {
@@ -1182,7 +1179,7 @@ namespace Mind.Tricks.Excel.Helpers
                     var forecastPrice = data.ForecastPrices.Values.FirstOrDefault(fp => fp.Date.ToString("yyyy-MM") == key);
                     if (forecastPrice != null)
                     {
-                        row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                        row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                     }
                     else
                     {
@@ -1199,7 +1196,7 @@ namespace Mind.Tricks.Excel.Helpers
                     {
                         if (data.ForecastPrices.TryGetValue(date, out var forecastPrice))
                         {
-                            row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                            row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                         }
                         else
                         {
@@ -1252,7 +1249,7 @@ namespace Mind.Tricks.Excel.Helpers
                             var forecastPrice = data.ForecastPrices.Values.FirstOrDefault(fp => fp.Date.ToString("yyyy-MM") == key);
                             if (forecastPrice != null)
                             {
-                                row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                             }
                             else
                             {
@@ -1269,7 +1266,7 @@ namespace Mind.Tricks.Excel.Helpers
                             {
                                 if (data.ForecastPrices.TryGetValue(date, out var forecastPrice))
                                 {
-                                    row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                    row.Add(new ForecastPriceViewModel(forecastPrice, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                                 }
                                 else
                                 {
@@ -1334,7 +1331,7 @@ namespace Mind.Tricks.Excel.Helpers
                             var priceItem = data.Prices.Values.FirstOrDefault(p => p.AssessmentPeriod == key);
                             if (priceItem != null)
                             {
-                                row.Add(new PriceViewModel(priceItem, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                row.Add(new PriceViewModel(priceItem, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                             }
                             else
                             {
@@ -1351,7 +1348,7 @@ namespace Mind.Tricks.Excel.Helpers
                             {
                                 if (data.Prices.TryGetValue(date, out var price))
                                 {
-                                    row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency!, parameters.TargetUnitOfMeasure!));
+                                    row.Add(new PriceViewModel(price, data.Instrument, parameters.TargetCurrency, parameters.TargetUnitOfMeasure));
                                 }
                                 else
                                 {

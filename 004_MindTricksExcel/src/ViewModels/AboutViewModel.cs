@@ -16,7 +16,7 @@ namespace Mind.Tricks.Excel.ViewModels
         private bool _showUpgradeBox;
         private string _upgradeBoxStyle;
         private bool _showLoader;
-        private bool _showResultBox;
+        private bool _showMessageBox;
         private string _newVersion;
         private string _upgradeBoxCloseButtonText;
         private bool _enableCheckUpdateButton;
@@ -98,11 +98,11 @@ namespace Mind.Tricks.Excel.ViewModels
         {
             get
             {
-                return _showResultBox;
+                return _showMessageBox;
             }
             private set
             {
-                _showResultBox = value;
+                _showMessageBox = value;
                 RaisePropertyChanged(() => ShowMessageBox);
             }
         }

@@ -1,3 +1,4 @@
+using ExcelDna.Integration;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
@@ -6,6 +7,7 @@ using PririVo.Tricks.Api.Domain.ResponseModels;
 using Mind.Tricks.Excel.UI.Models;
 using Mind.Tricks.Excel.UI.ViewModels;
 using RestSharp;
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -88,7 +90,7 @@ namespace Mind.Tricks.Excel.ViewModels
         private void Insert(Window window)
         {
             if (Filtered == null) { return; }
-            dynamic app = ExcelDna.Integration.ExcelDnaUtil.Application;
+            dynamic app = ExcelDnaUtil.Application;
             var activeCell = app.ActiveCell;
             if (!Validate(() => activeCell == null, CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.SelectCell)) { return; }
             if (!Validate(() => Filtered == null, CommonValues.Messages.Errors.BoxTitle, CommonValues.Messages.Errors.LoadingInProgress)) { return; }
@@ -135,14 +137,14 @@ namespace Mind.Tricks.Excel.ViewModels
             // one row below the header when horizontal, or one column to its right when vertical.
             // For example, with B2 active, 3 fields and 4 instruments horizontal, the header fills
             // rows 1..1 and columns 1..3, and the values fill rows 2..5 and columns 1..3.
-            var address = new ExcelDna.Integration.ExcelReference(
+            var address = new ExcelReference(
                 activeCell.Row - (!IsHorizontal ? 1 : 0),
                 activeCell.Row - 1 + (!IsHorizontal ? fields.Length - 1 : selectedItems.Count()),
                 activeCell.Column - (IsHorizontal ? 1 : 0),
                 activeCell.Column - 1 + (IsHorizontal ? fields.Length - 1 : selectedItems.Count()));
             // SetValue needs a macro context, so the write is queued rather than run here. It is
             // queued after the header.
-            ExcelDna.Integration.ExcelAsyncUtil.QueueAsMacro(() 
+            ExcelAsyncUtil.QueueAsMacro(() 
                 => address.SetValue(values));
         }
 
@@ -160,16 +162,16 @@ namespace Mind.Tricks.Excel.ViewModels
                 }
             }
             // The anchor is the active cell itself, converted to 0-based indices.
-            var address = new ExcelDna.Integration.ExcelReference(
+            var address = new ExcelReference(
                 activeCell.Row - 1,
                 activeCell.Row - 1 + (IsHorizontal ? 0 : fields.Length - 1),
                 activeCell.Column - 1,
                 activeCell.Column - 1 + (!IsHorizontal ? 0 : fields.Length - 1));
-            ExcelDna.Integration.ExcelAsyncUtil.QueueAsMacro(() 
+            ExcelAsyncUtil.QueueAsMacro(() 
                 => address.SetValue(header));
         }
 
-        private bool Validate(System.Func<bool> condition, string title, string error)
+        private bool Validate(Func<bool> condition, string title, string error)
         {
             // The condition describes the failure. When it is true, the message is shown and false
             // is returned.
