@@ -38,15 +38,13 @@ namespace Mind.Tricks.Excel.Ribbon
         /// </summary>
         public override string GetCustomUI(string RibbonID)
         {
-            string result;
             using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(RibbonUiXmlResourceKey))
             {
-                using (var sreader = new StreamReader(stream))
+                using (var reader = new StreamReader(stream))
                 {
-                    result = sreader.ReadToEnd();
+                    return reader.ReadToEnd();
                 }
             }
-            return result;
         }
 
         public bool GetVisible(IRibbonControl control)
@@ -71,8 +69,7 @@ namespace Mind.Tricks.Excel.Ribbon
             {
                 var launcher = new AuthRequest();
                 var viewModel = new LoginViewModel(launcher);
-                var loginWindow = new LoginDialog(viewModel);
-                return loginWindow;
+                return new LoginDialog(viewModel);
             }, Invalidate);
         }
 

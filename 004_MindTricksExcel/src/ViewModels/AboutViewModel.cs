@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Mind.Tricks.Excel.Update;
+using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.UI.ViewModels;
 using Mind.Tricks.Excel.Updater;
 using System.Windows;
@@ -229,7 +230,7 @@ namespace Mind.Tricks.Excel.ViewModels
         /// </summary>
         private async void CheckUpdateAction()
         {
-            Telemetry.Logging.Logger.Info("Initiating update check sequence");
+            Logger.Info("Initiating update check sequence");
             ShowServerRequestStart();
             // SetUpdateState ends the loading state itself, so there is no finally block here.
             SetUpdateState(await UpdateAction.CheckUpdateActionAsync());
@@ -237,19 +238,19 @@ namespace Mind.Tricks.Excel.ViewModels
 
         private async void PerformUpgradeAction(Window window)
         {
-            Telemetry.Logging.Logger.Info("Initiating upgrade sequence");
+            Logger.Info("Initiating upgrade sequence");
             ShowServerRequestStart();
             try
             {
                 await UpdateAction.PerformUpgrade();
-                Telemetry.Logging.Logger.Info("Sending close command to Excel as part of upgrade sequence. Bye-bye!");
+                Logger.Info("Sending close command to Excel as part of upgrade sequence. Bye-bye!");
                 // This only runs when PerformUpgrade finished without throwing. On failure the
                 // window stays open with an error message.
                 CloseCommand.Execute(window);
             }
             catch (Exception e)
             {
-                Telemetry.Logging.Logger.Error(e);
+                Logger.Error(e);
                 UpdateMessage = CommonValues.Messages.Errors.FileServer;
                 ShowMessageBox = true;
             }

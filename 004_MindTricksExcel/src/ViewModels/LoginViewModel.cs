@@ -13,7 +13,6 @@ using Mind.Tricks.Excel.Security;
 using Mind.Tricks.Excel.Telemetry;
 using static Mind.Tricks.Excel.Telemetry.Logging;
 using Mind.Tricks.Excel.UI.ViewModels;
-using TokenResponse = Mind.Tricks.Excel.Security.TokenResponse;
 
 namespace Mind.Tricks.Excel.ViewModels
 {
@@ -29,7 +28,7 @@ namespace Mind.Tricks.Excel.ViewModels
     private readonly string _redirectUri = ApplicationContext.Current.SettingsProvider.RedirectionUri;
 
     private readonly IAuthRequest _authRequest;
-    private readonly Boolean _isWebViewSupported;
+    private readonly bool _isWebViewSupported;
 
     #region Commands
 
@@ -281,11 +280,11 @@ namespace Mind.Tricks.Excel.ViewModels
         new KeyValuePair<string, string>("client_secret", _clientSecret),
         new KeyValuePair<string, string>("redirect_uri", _redirectUri)
       };
-      var val = _authRequest.Authenticate(ApplicationContext.Current.SettingsProvider.AuthenticationUri, list);
+      var tokenResponse = _authRequest.Authenticate(ApplicationContext.Current.SettingsProvider.AuthenticationUri, list);
 
-      if (val != null && val.IsSuccessful)
+      if (tokenResponse != null && tokenResponse.IsSuccessful)
       {
-        RefreshTokenAuthenticator.UpdateTokens(val);
+        RefreshTokenAuthenticator.UpdateTokens(tokenResponse);
         return true;
       }
 
